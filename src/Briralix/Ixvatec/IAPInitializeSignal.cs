@@ -1,0 +1,14 @@
+using Briralix.Ixvatec;
+
+namespace Briralix.Ixvatec
+{
+    public class IAPInitializeSignal
+    {
+        public readonly bool IsComplete;
+
+        public IAPInitializeSignal(bool isComplete)
+        {
+            IsComplete = isComplete;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using EnumsNET;
+using Briralix.Extensions;
+using Zenject;
+
+namespace Briralix.Ixvatec
+{
+    public class InitializeInstaller : MonoInstaller<InitializeInstaller>
+    {
+        public override void InstallBindings()
+        {
+            Container.BindInterfacesAndSelfTo<InitializeManager>().AsSingle().NonLazy();
+
+            Container.BindInterfacesAndSelfTo<IAPManager>().FromInstance(IAPManager.Instance).AsSingle();
+            Container.QueueForInject(IAPManager.Instance);
+            Container.BindInterfacesAndSelfTo<IAPNativeManager>().FromInstance(IAPNativeManager.Instance).AsSingle();
+            Container.QueueForInject(IAPNativeManager.Instance);
+
+
+            Container.DeclareSignal<IAPInitializeSignal>().OptionalSubscriber();
+            Container.DeclareSignal<GdprInitializeSignal>().OptionalSubscriber();
+
+            var userAcceptTermsOfUse = UserPrefsManager.GetBoolean(GameEnums.UserPrefsKeys.UserAcceptTermsOfUse);
+            if (!userAcceptTermsOfUse)
+            {
+                Container.BindInterfacesAndSelfTo<UIGdprWindow>().FromComponentInNewPrefabResource(GameObjectsNamesEnum.UIGdprWindow.AsString()).AsSingle().NonLazy();
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Briralix.Ixvatec
+{
+    public class OnDeleteImageSignal
+    {
+        public readonly string ImageId;
+
+        public OnDeleteImageSignal(string imageId)
+        {
+            ImageId = imageId;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Briralix.Ixvatec
+{
+    public class OtherActionSignal
+    {
+        public OtherActionSignal()
+        {
+        }
+    }
+}

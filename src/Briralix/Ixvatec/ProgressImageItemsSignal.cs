@@ -1,0 +1,12 @@
+namespace Briralix.Ixvatec
+{
+    public class ProgressImageItemsSignal
+    {
+        public readonly float Progress;
+
+        public ProgressImageItemsSignal(float progress)
+        {
+            Progress = progress;
+        }
+    }
+}

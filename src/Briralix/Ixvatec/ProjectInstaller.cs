@@ -1,0 +1,20 @@
+using Zenject;
+
+namespace Briralix.Ixvatec
+{   
+    public class ProjectInstaller : MonoInstaller<ProjectInstaller>
+    {
+        public override void InstallBindings()
+        {
+            Container.BindInterfacesAndSelfTo<MonoBehaviourManager>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<CoroutineManager>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<GlobalCoroutineManager>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<NativePopupManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<RuntimeGameConfig>().FromNew().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<InternetManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<FontsManager>().FromNew().AsSingle();
+
+
+        }
+    }
+}

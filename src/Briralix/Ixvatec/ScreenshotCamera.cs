@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Briralix.Ixvatec
+{
+    [RequireComponent(typeof(Camera))]
+    public class ScreenshotCamera : MonoBehaviour
+    {
+        public Camera Camera;
+    }
+}

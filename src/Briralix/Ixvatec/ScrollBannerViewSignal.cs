@@ -1,0 +1,12 @@
+namespace Briralix.Ixvatec
+{
+    public class ScrollBannerViewSignal
+    {
+        public readonly bool Show;
+
+        public ScrollBannerViewSignal(bool show)
+        {
+            Show = show;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using CustomSharp;
+using Newtonsoft.Json;
+using Zenject;
+
+namespace Briralix.Ixvatec
+{
+	public class SetSymbolSignal
+	{
+		public readonly LayerSymbolItem SymbolItem;
+		public readonly System.Action<System.Action> CanUseChecker;
+		public readonly bool AutoSelect;
+
+		public SetSymbolSignal(LayerSymbolItem symbolItem, System.Action<System.Action> canUseChecker, bool autoSelect)
+		{
+			SymbolItem = symbolItem;
+			CanUseChecker = canUseChecker;
+			AutoSelect = autoSelect;
+		}
+	}
+}

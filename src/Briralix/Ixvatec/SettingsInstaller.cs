@@ -1,0 +1,18 @@
+using EnumsNET;
+using Briralix.Extensions;
+using Briralix.Ixvatec.UI;
+using Zenject;
+
+namespace Briralix.Ixvatec
+{
+    public class SettingsInstaller : MonoInstaller<SettingsInstaller>
+    {
+        public override void InstallBindings()
+        {
+            //Common signals
+            Container.DeclareSignal<HideCompletedToggleSignal>().OptionalSubscriber();
+            Container.DeclareSignal<GreenModeToggleSignal>().OptionalSubscriber();
+            Container.DeclareSignal<SyncEnableToggleSignal>().OptionalSubscriber();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Briralix
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class UIRectTransformTween<T> : UITweener<RectTransform, T> { }
+}
