@@ -13,6 +13,9 @@ namespace Briralix.Ixvatec
             Container.BindInterfacesAndSelfTo<RuntimeGameConfig>().FromNew().AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<InternetManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<FontsManager>().FromNew().AsSingle();
+            Container.BindInterfacesAndSelfTo<TexturesManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<StorageManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<FileManager>().AsSingle();
 
 
         }

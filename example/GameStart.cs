@@ -1,0 +1,163 @@
+// The start: does Unity's part for the game's code (what the engine and the scenes would do) and no more.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Briralix.Ixvatec;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Zenject;
+
+namespace Example
+{
+    public class GameStart
+    {
+        // The installers of the ProjectContext.
+        private static readonly Type[] ProjectInstallers =
+        {
+            typeof(ProjectInstaller)
+        };
+
+        // Each scene's installers and its own components (made by type), as the scenes hold them.
+        private static readonly Dictionary<GameEnums.Scenes, SceneSetup> Scenes = new Dictionary<GameEnums.Scenes, SceneSetup>
+        {
+            {
+                GameEnums.Scenes.Initialization, new SceneSetup(
+                    new Type[0],
+                    new[] { typeof(UISplashScreen) })
+            },
+            {
+                GameEnums.Scenes.Menu, new SceneSetup(new Type[0], new Type[0])
+            },
+            {
+                GameEnums.Scenes.Main, new SceneSetup(new Type[0], new Type[0])
+            }
+        };
+
+        public GameConfig GameConfig { get; private set; }
+
+        public DiContainer ProjectContainer => ProjectContext.Instance.Container;
+
+        public static GameStart Boot()
+        {
+            var start = new GameStart();
+            start.GameConfig = Resources.Load<GameConfig>("GameConfig");
+            ProjectContext.Create(container => container.BindInstance(start.GameConfig), ProjectInstallers);
+            foreach (var scene in start.GameConfig.Scenes.OrderBy(s => s.Key))
+            {
+                var setup = Scenes[scene.Key];
+                var sceneName = scene.Value;
+                SceneManager.RegisterScene(sceneName, () => BuildScene(sceneName, setup));
+            }
+
+            SceneManager.LoadScene(start.GameConfig.Scenes.OrderBy(s => s.Key).First().Value);
+            Engine.Step();
+            return start;
+        }
+
+        private static void BuildScene(string name, SceneSetup setup)
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            foreach (var type in setup.Components)
+            {
+                var item = new GameObject(type.Name);
+                item.transform.SetParent(root.transform, false);
+                var component = item.AddComponent(type);
+                item.AddComponent<ZenjectBinding>().Components = new[] { component };
+            }
+
+            SceneContext.Create(name, setup.Installers, new[] { root });
+        }
+
+        // Runs one command of the command file; returns false on quit.
+        public bool Execute(string line)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+            Console.WriteLine("> " + line.Trim());
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "wait":
+                    Engine.Run(float.Parse(parts[1], CultureInfo.InvariantCulture));
+                    break;
+                case "tap":
+                    var xy = parts[1].Split(' ');
+                    Tap(new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+                    break;
+                case "click":
+                    Click(parts[1]);
+                    break;
+                default:
+                    Console.WriteLine("unknown command: " + parts[0]);
+                    break;
+            }
+
+            return !Engine.QuitRequested;
+        }
+
+        public void Tap(Vector2 position)
+        {
+            Input.SetTouches(Touch.Create(0, position, TouchPhase.Began));
+            Engine.Step();
+            Input.SetTouches(Touch.Create(0, position, TouchPhase.Ended));
+            Engine.Step();
+            Input.ClearTouches();
+            Engine.Step();
+        }
+
+        public bool Click(string path)
+        {
+            var target = FindByPath(path);
+            var button = target != null ? target.GetComponent<Button>() : null;
+            if (button == null || !button.interactable)
+            {
+                Console.WriteLine("no button to press at " + path);
+                return false;
+            }
+
+            button.onClick.Invoke();
+            Engine.Step();
+            return true;
+        }
+
+        // A path of GameObject names from a root object, e.g. "Menu/UIImageLoadingList/Item 1".
+        public static GameObject FindByPath(string path)
+        {
+            var names = path.Split('/');
+            foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
+            {
+                if (root.name != names[0]) continue;
+                var current = root;
+                for (var i = 1; i < names.Length && current != null; i++)
+                {
+                    current = current.Find(names[i]);
+                }
+
+                if (current != null) return current.gameObject;
+            }
+
+            return null;
+        }
+
+        public void Quit()
+        {
+            Engine.Quit();
+        }
+
+        private class SceneSetup
+        {
+            public readonly Type[] Installers;
+            public readonly Type[] Components;
+
+            public SceneSetup(Type[] installers, Type[] components)
+            {
+                Installers = installers;
+                Components = components;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Briralix
+{
+    public class GlobalCoroutineManager : MonoBehaviour
+    {
+        public void StopCoroutines()
+        {
+            StopAllCoroutines();
+        }
+    }
+}
