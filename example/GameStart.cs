@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using Briralix.Ixvatec;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zenject;
@@ -16,7 +17,8 @@ namespace Example
         // The installers of the ProjectContext.
         private static readonly Type[] ProjectInstallers =
         {
-            typeof(ProjectInstaller)
+            typeof(ProjectInstaller),
+            typeof(LocalizationInstaller)
         };
 
         // Each scene's installers and its own components (made by type), as the scenes hold them.
@@ -24,14 +26,18 @@ namespace Example
         {
             {
                 GameEnums.Scenes.Initialization, new SceneSetup(
-                    new Type[0],
+                    new[] { typeof(InitializeInstaller) },
                     new[] { typeof(UISplashScreen) })
             },
             {
-                GameEnums.Scenes.Menu, new SceneSetup(new Type[0], new Type[0])
+                GameEnums.Scenes.Menu, new SceneSetup(
+                    new[] { typeof(MainMenuInstaller), typeof(ImageListInstaller), typeof(SettingsInstaller), typeof(IAPInstaller), typeof(SharingInstaller) },
+                    new[] { typeof(UIImageList), typeof(UITopBannersManager), typeof(UISettingsMenu), typeof(UIOurGamesList), typeof(CalendarController), typeof(UIWinMenu), typeof(UIBlackoutImage), typeof(UICamera) })
             },
             {
-                GameEnums.Scenes.Main, new SceneSetup(new Type[0], new Type[0])
+                GameEnums.Scenes.Main, new SceneSetup(
+                    new[] { typeof(ViewerInstaller), typeof(SharingInstaller), typeof(IAPInstaller), typeof(ImageListInstaller) },
+                    new[] { typeof(Camera), typeof(LayerImageItem), typeof(CameraManager), typeof(ScreenshotCamera), typeof(UISymbolsPanel), typeof(SetCanvasBounds), typeof(UIViewerMenu), typeof(UIWinMenu), typeof(UITutorialMenu), typeof(UIBlackoutImage), typeof(UICamera) })
             }
         };
 
@@ -60,11 +66,15 @@ namespace Example
         {
             var root = new GameObject(name);
             root.SetActive(false);
+            root.AddComponent<Canvas>();
+            root.AddComponent<GraphicRaycaster>();
+            root.AddComponent<EventSystem>();
             foreach (var type in setup.Components)
             {
                 var item = new GameObject(type.Name);
                 item.transform.SetParent(root.transform, false);
                 var component = item.AddComponent(type);
+                if (component is Camera) item.tag = "MainCamera";
                 item.AddComponent<ZenjectBinding>().Components = new[] { component };
             }
 
@@ -87,6 +97,13 @@ namespace Example
                 case "tap":
                     var xy = parts[1].Split(' ');
                     Tap(new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+                    break;
+                case "tree":
+                    foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                    {
+                        var n = t.name; var q = t.parent; while (q != null) { n = q.name + "/" + n; q = q.parent; }
+                        Console.WriteLine("  " + n + (t.gameObject.activeInHierarchy ? "" : " (inactive)"));
+                    }
                     break;
                 case "click":
                     Click(parts[1]);
@@ -113,7 +130,7 @@ namespace Example
         {
             var target = FindByPath(path);
             var button = target != null ? target.GetComponent<Button>() : null;
-            if (button == null || !button.interactable)
+            if (button == null || !button.IsInteractable())
             {
                 Console.WriteLine("no button to press at " + path);
                 return false;
@@ -124,28 +141,32 @@ namespace Example
             return true;
         }
 
-        // A path of GameObject names from a root object, e.g. "Menu/UIImageLoadingList/Item 1".
+        // A path of GameObject names, e.g. "UIGdprWindow/_acceptButton": the last names of an object's path from its root
+        // ("(Clone)" left out).
         public static GameObject FindByPath(string path)
         {
             var names = path.Split('/');
-            foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
+            foreach (var candidate in UnityEngine.Object.FindObjectsOfType<Transform>())
             {
-                if (root.name != names[0]) continue;
-                var current = root;
-                for (var i = 1; i < names.Length && current != null; i++)
+                var current = candidate;
+                var i = names.Length - 1;
+                while (i >= 0 && current != null && current.name.Replace("(Clone)", "") == names[i])
                 {
-                    current = current.Find(names[i]);
+                    current = current.parent;
+                    i--;
                 }
 
-                if (current != null) return current.gameObject;
+                if (i < 0) return candidate.gameObject;
             }
 
             return null;
         }
 
+        // The player leaves: Unity sends OnApplicationQuit, then the contexts are torn down (their disposables run).
         public void Quit()
         {
-            Engine.Quit();
+            Application.Quit();
+            Engine.Reset();
         }
 
         private class SceneSetup

@@ -40,6 +40,7 @@ namespace Briralix
 			StartColoring,
 			EndColoring,
 			Return,
+			OnApplicationUnpause,
 		}
 		
 		public const string 		PrefabName			= "UIAdsManager";
@@ -381,11 +382,11 @@ namespace Briralix
 				switch (placement)
 				{
 					case Appodeal.REWARDED_VIDEO:
-						_runtimeGameConfig.RewardedLimit.IncValue(GameEnums.RemoteConfigs.image_unlock_reward_limit_per_day);
+						_runtimeGameConfig.RewardedLimit.IncValue(GameEnums.RemoteConfigs.image_unlock_reward_limit_per_day, 1);
 						break;
 						
 					case Appodeal.BOOSTER_REWARD:
-						_runtimeGameConfig.RewardedLimit.IncValue(GameEnums.RemoteConfigs.booster_unlock_reward_limit_per_day);;
+						_runtimeGameConfig.RewardedLimit.IncValue(GameEnums.RemoteConfigs.booster_unlock_reward_limit_per_day, 1);;
 						break;
 				}
 			}

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Briralix.Ixvatec.Data;
-using Briralix.Ixvatec.Models;
 using Briralix.Ixvatec.Signals;
 using SVGImporter;
 using Unity.Collections;
@@ -421,7 +419,7 @@ namespace Briralix.Ixvatec
 
             var texture = _screenCaptureManager.OnScreenCaptureFromCamera(
                 _gameConfig.GetScreenshotsResolution(GameEnums.DevicePower.HIGHT, true),
-                _gameConfig.GetScreenshotsImageFormat(), 
+                _gameConfig.GetScreenshotsImageFormat(true), 
                 _screenshotCamera.Camera); //высокое
             if (texture != null)
             {
@@ -470,7 +468,7 @@ namespace Briralix.Ixvatec
             {
                 var mediumTexture = _screenCaptureManager.OnScreenCaptureFromCamera(
                     _gameConfig.GetScreenshotsResolution(GameEnums.DevicePower.MEDIUM, true),
-                    _gameConfig.GetScreenshotsImageFormat(), _screenshotCamera.Camera); //мидл
+                    _gameConfig.GetScreenshotsImageFormat(true), _screenshotCamera.Camera); //мидл
                 if (mediumTexture != null)
                 {
                     mediumTexture.name = imageItem.GetScreenshot(GameEnums.DevicePower.MEDIUM);
@@ -485,7 +483,7 @@ namespace Briralix.Ixvatec
             {
                 var miniTexture = _screenCaptureManager.OnScreenCaptureFromCamera(
                     _gameConfig.GetScreenshotsResolution(GameEnums.DevicePower.LOW, true),
-                    _gameConfig.GetScreenshotsImageFormat(), _screenshotCamera.Camera); //мини
+                    _gameConfig.GetScreenshotsImageFormat(true), _screenshotCamera.Camera); //мини
                 if (miniTexture != null)
                 {
                     miniTexture.name = imageItem.GetScreenshot(GameEnums.DevicePower.LOW);

@@ -187,7 +187,7 @@ namespace Briralix.Ixvatec
                         }
                     });
                 }
-                if (!_runtimeGameConfig.Localization.NeedUpdate(_runtimeGameConfig.Versions.Localization))
+                if (_runtimeGameConfig.Localization.NeedUpdate(_runtimeGameConfig.Versions.Localization))
                 {
                     if (_runtimeGameConfig.Localization.NeedWaiting())
                     {
@@ -313,7 +313,7 @@ namespace Briralix.Ixvatec
                         }
                     }, 10, false);
                 }
-                if (!_runtimeGameConfig.News.NeedUpdate(_runtimeGameConfig.Versions.News))
+                if (_runtimeGameConfig.News.NeedUpdate(_runtimeGameConfig.Versions.News))
                 {
                     if (_runtimeGameConfig.News.NeedWaiting())
                     {
@@ -334,7 +334,7 @@ namespace Briralix.Ixvatec
                         }
                     }, 10, false);
                 }
-                if (!_runtimeGameConfig.TopBanners.NeedUpdate(_runtimeGameConfig.Versions.TopBanners))
+                if (_runtimeGameConfig.TopBanners.NeedUpdate(_runtimeGameConfig.Versions.TopBanners))
                 {
                     if (_runtimeGameConfig.TopBanners.NeedWaiting())
                     {

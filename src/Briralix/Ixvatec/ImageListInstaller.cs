@@ -1,6 +1,5 @@
 using EnumsNET;
 using Briralix.Extensions;
-using Briralix.Ixvatec.UI;
 using Zenject;
 
 namespace Briralix.Ixvatec

@@ -1,4 +1,3 @@
-using Briralix.Main;
 using Briralix.Ixvatec;
 using UnityEngine;
 using Zenject;

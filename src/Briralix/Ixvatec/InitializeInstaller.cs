@@ -9,6 +9,10 @@ namespace Briralix.Ixvatec
         public override void InstallBindings()
         {
             Container.BindInterfacesAndSelfTo<InitializeManager>().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<DatabaseManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<AnalyticsManager>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<FirebaseManager>().AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<BranchManager>().AsSingle().NonLazy();
 
             Container.BindInterfacesAndSelfTo<IAPManager>().FromInstance(IAPManager.Instance).AsSingle();
             Container.QueueForInject(IAPManager.Instance);
@@ -18,6 +22,7 @@ namespace Briralix.Ixvatec
 
             Container.DeclareSignal<IAPInitializeSignal>().OptionalSubscriber();
             Container.DeclareSignal<GdprInitializeSignal>().OptionalSubscriber();
+            Container.DeclareSignal<FirebaseInitializeSignal>().OptionalSubscriber();
 
             var userAcceptTermsOfUse = UserPrefsManager.GetBoolean(GameEnums.UserPrefsKeys.UserAcceptTermsOfUse);
             if (!userAcceptTermsOfUse)

@@ -1,10 +1,7 @@
 using Newtonsoft.Json;
-using Briralix.Main;
 using Briralix.Ixvatec;
 using UnityEngine;
 using Zenject;
-using static Briralix.Ixvatec.LayerRenderer;
-using CustomSharp;
 
 namespace Briralix.Ixvatec
 {
@@ -13,7 +10,7 @@ namespace Briralix.Ixvatec
 		public readonly LayerSymbolItem SymbolItem;
 		public readonly bool Manual;
 
-		public UseSymbolSignal(LayerSymbolItem symbolItem, bool manual)
+		public UseSymbolSignal(LayerSymbolItem symbolItem, bool manual = false)
 		{
 			SymbolItem = symbolItem;
 			Manual = manual;

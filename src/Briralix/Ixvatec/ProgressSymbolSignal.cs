@@ -10,7 +10,7 @@ namespace Briralix.Ixvatec
 		public readonly float Progress;
 		public readonly bool Manual;
 
-		public ProgressSymbolSignal(LayerSymbolItem symbolItem, float progress, bool manual)
+		public ProgressSymbolSignal(LayerSymbolItem symbolItem, float progress, bool manual = false)
 		{
 			SymbolItem = symbolItem;
 			Progress = progress;

@@ -1,4 +1,3 @@
-using CustomSharp;
 using Newtonsoft.Json;
 using Zenject;
 
@@ -10,7 +9,7 @@ namespace Briralix.Ixvatec
 		public readonly System.Action<System.Action> CanUseChecker;
 		public readonly bool AutoSelect;
 
-		public SetSymbolSignal(LayerSymbolItem symbolItem, System.Action<System.Action> canUseChecker, bool autoSelect)
+		public SetSymbolSignal(LayerSymbolItem symbolItem, System.Action<System.Action> canUseChecker, bool autoSelect = true)
 		{
 			SymbolItem = symbolItem;
 			CanUseChecker = canUseChecker;

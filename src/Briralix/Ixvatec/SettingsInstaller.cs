@@ -1,6 +1,5 @@
 using EnumsNET;
 using Briralix.Extensions;
-using Briralix.Ixvatec.UI;
 using Zenject;
 
 namespace Briralix.Ixvatec
@@ -13,6 +12,10 @@ namespace Briralix.Ixvatec
             Container.DeclareSignal<HideCompletedToggleSignal>().OptionalSubscriber();
             Container.DeclareSignal<GreenModeToggleSignal>().OptionalSubscriber();
             Container.DeclareSignal<SyncEnableToggleSignal>().OptionalSubscriber();
+            Container.DeclareSignal<OnZendeskMessageCountUpdateSignal>().OptionalSubscriber();
+
+            Container.BindInterfacesAndSelfTo<SceneLoader>().AsSingle();
+            Container.BindInterfacesAndSelfTo<ZendeskManager>().AsSingle();
         }
     }
 }

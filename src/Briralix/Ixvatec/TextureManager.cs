@@ -1,4 +1,3 @@
-using Briralix.Main;
 using UnityEngine;
 using Zenject;
 

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using Zenject;
 
 namespace Briralix.Ixvatec
@@ -14,6 +15,9 @@ namespace Briralix.Ixvatec
 
         [SerializeField]
         protected bool _setSymbolAfterUsing;
+
+        [SerializeField]
+        protected Text _countText;
 
         [Inject]
         protected readonly UIBusterAddMenu _busterAddMenu;
@@ -33,7 +37,13 @@ namespace Briralix.Ixvatec
         public virtual uint CurrentCount
         {
             get => _currentCount;
-            protected set => _currentCount = value;
+            protected set
+            {
+                _currentCount = value;
+                _countText.text = value.ToString();
+                RuntimeGameConfig.Instance.Boosters[_magicItem] = value;
+                RuntimeGameConfig.Instance.SaveMagicItems();
+            }
         }
 
         protected virtual bool CanUse => CurrentCount > 0 || _hasSubscription;
@@ -42,6 +52,8 @@ namespace Briralix.Ixvatec
         protected virtual void Start()
         {
             _firstStart = false;
+            RuntimeGameConfig.Instance.Boosters.TryGetValue(_magicItem, out _currentCount);
+            _countText.text = _currentCount.ToString();
 
             var symbol = new LayerSymbolItem
             {

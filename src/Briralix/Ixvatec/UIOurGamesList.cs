@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using EasyButtons;
-using IgniteMedia;
 using JetBrains.Annotations;
 using Zenject;
 

@@ -73,7 +73,7 @@ namespace Briralix.Ixvatec
             {
                 if (status)
                 {
-                    _loader.Stop();
+                    _loader.Stop(true);
                 }
                 else
                 {

@@ -59,8 +59,8 @@ namespace Briralix.Ixvatec
                 InitializeBanner(banner);
             }
 
-            onBannerOpened += OnOpenBanner;
-            onBannerClosed += OnCloseBanner;
+            OpenBannerAction += OnOpenBanner;
+            CloseBannerAction += OnCloseBanner;
 
             _signalBus.Subscribe<OnBuySubscriptionCancelSignal>(OnBuySubscriptionCancel);
         }

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using SimpleInputNamespace;
-using Releases.Scripts.Levels.Dto;
-using Share.Scripts;
 using Crashlytics = Fabric.Crashlytics.Crashlytics;
 using Zenject;
 using System.IO;
@@ -13,7 +10,6 @@ using Briralix.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using Briralix.QuestSystem;
 
 namespace Briralix.Ixvatec
 {

@@ -1,7 +1,4 @@
 using JetBrains.Annotations;
-using DG.Tweening;
-using EasyButtons;
-using Share.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -44,8 +44,8 @@ namespace Briralix.Ixvatec
         protected override void Awake()
         {
             base.Awake();
-            _openBanner += OnOpenBanner;
-            _closeBanner += OnCloseBanner;
+            OpenBannerAction += OnOpenBanner;
+            CloseBannerAction += OnCloseBanner;
             _errorButton.onClick.AddListener(() => _backButtonManager.OnClick(_backObject));
             _successfulButton.onClick.AddListener(() => _backButtonManager.OnClick(_backObject));
         }

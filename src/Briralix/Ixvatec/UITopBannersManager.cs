@@ -78,7 +78,7 @@ namespace Briralix.Ixvatec {
 			_availableBanners.Clear();
 			_availableBanners.AddRange(GetAvailableBanners());
 
-			gameObject.SetActive(false);
+			gameObject.SetActive(true);
 
 			if (_availableBanners.Count == 0) {
 				if (_canDisabled) {

@@ -113,7 +113,7 @@ namespace Briralix.Ixvatec
                 if (!UserPrefsManager.GetBoolean(GameEnums.UserPrefsKeys.ChooseAutoSavingImages))
                 {
                     var placement = _gameConfig.GetRemoteConfigValue(GameEnums.RemoteConfigs.show_inters,
-                        AdsManager.InterstitialType.Default);
+                        AdsManager.InterstitialType.Interstitial);
                     _adsManager.CheckAndPlayInterstitial(true, AdsManager.InterstitialPlacement.EndColoring,
                         placement, _sceneLoader.BackToPreviousScene);
                 }

@@ -10,7 +10,7 @@ namespace Briralix.Ixvatec
     using Zenject;
 
     public class UIWinMenu : MonoBehaviour, IInitializable {
-        [SerializeField] private UI.Extensions.ScrollSnapBase _scrollSnap;
+        [SerializeField] private UnityEngine.UI.Extensions.ScrollSnapBase _scrollSnap;
         [SerializeField] private MaskableGraphic _backgroundImage;
         [SerializeField] private Text _titleText;
         [SerializeField] private Color _titleCompletedColor;
@@ -130,6 +130,8 @@ namespace Briralix.Ixvatec
             else
             {
                 _signalBus.Subscribe<ShowWinMenuWithImageSignal>(Open);
+                _signalBus.Subscribe<OnUIImageItemSelectSignal>(s => _signalBus.Fire(new ShowWinMenuWithImageSignal(
+                    s.Finished ? GameEnums.SharingMenuStatus.CompleteImage : GameEnums.SharingMenuStatus.AlreadyStarted, s.GetTexture)));
             }
         }
 

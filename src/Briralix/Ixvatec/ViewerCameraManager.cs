@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Analytics;
-using GameEnums = Briralix.Main.GameEnums;
 
 namespace Briralix.Ixvatec
 {

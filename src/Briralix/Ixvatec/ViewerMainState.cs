@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
-using Briralix.Main;
 using Briralix.Ixvatec;
-using Briralix.Ixvatec.UiWindows;
 using UnityEngine;
 using Zenject;
 

@@ -117,8 +117,8 @@ namespace Briralix.Ixvatec
             else
             {
                 _fileManager.BadAssetImageFile(_imageItem.Asset);
-                _nativePopupManager.ShowPopup(Localization.LocalizationKey.error_message_title, Localization.LocalizationKey.error_message_cantload,
-                    Localization.LocalizationKey.ok, () => { _signalBus.Fire<EndViewerSignal>(); });
+                _nativePopupManager.ShowPopup(Briralix.Localization.LocalizationKey.error_message_title, Briralix.Localization.LocalizationKey.error_message_cantload,
+                    Briralix.Localization.LocalizationKey.ok, () => { _signalBus.Fire<EndViewerSignal>(); });
             }
         }
 
@@ -328,7 +328,7 @@ namespace Briralix.Ixvatec
             return false;
         }
 
-        public void ClickAction(LayerSymbolItem symbolItem, LayerImageItem item, Vector2 clickPosition)
+        public void ClickAction(LayerSymbolItem symbolItem, LayerImageItem item = null, Vector2 clickPosition = default)
         {
             if (symbolItem == null || _assetImage == null)
             {
@@ -461,7 +461,7 @@ namespace Briralix.Ixvatec
                     && _adsManager.LastLoadInterTime.AddMinutes(interTimers[1]) > DateTime.UtcNow
                     && _adsManager.CanInterstitial(AdsManager.InterstitialPlacement.OnApplicationUnpause))
                 {
-                    _adsManager.PlayInterstitial(AdsManager.InterstitialPlacement.OnApplicationUnpause);
+                    _adsManager.PlayInterstitial(AdsManager.InterstitialPlacement.OnApplicationUnpause, () => { });
                 }
             }
             _lastPauseTime = DateTime.UtcNow;

@@ -30,13 +30,6 @@ namespace Firebase.Extensions
     public static class TaskExtension
     {
         // The continuation runs in the frame loop (the main thread) on the frame after the task ends.
-        public static Task ContinueWithOnMainThread(this Task task, Action<Task> continuation)
-        {
-            var done = new TaskCompletionSource<bool>();
-            task.ContinueWith(t => SdkFrames.After(1, () => Run(() => continuation(t), done)));
-            return done.Task;
-        }
-
         public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
         {
             var done = new TaskCompletionSource<bool>();

@@ -41,7 +41,7 @@ namespace UnityEngine.Internal
             }
             root.name = go.name + "(Clone)";
             Transform rt = root._transform;
-            if (parent != null && !parent._destroyed)
+            if (parent != null && !parent._coreDestroyed)
             {
                 rt._parent = parent;
                 parent._children.Add(rt);
@@ -91,7 +91,7 @@ namespace UnityEngine.Internal
             map[s] = d;
             foreach (Component c in src._components)
             {
-                if (c is Transform || c._destroyed)
+                if (c is Transform || c._coreDestroyed)
                 {
                     continue;
                 }
@@ -107,7 +107,7 @@ namespace UnityEngine.Internal
             }
             foreach (Transform child in s._children)
             {
-                if (!child._destroyed)
+                if (!child._coreDestroyed)
                 {
                     CopyTree(child.gameObject, dst, map, pairs);
                 }

@@ -8,29 +8,29 @@ namespace UnityEngine
 {
     public class Component : Object
     {
-        internal GameObject _gameObject;
-        internal bool _awoken;
-        internal bool _live;
-        internal bool _started;
+        internal GameObject _coreGameObject;
+        internal bool _coreAwoken;
+        internal bool _coreLive;
+        internal bool _coreStarted;
 
         public GameObject gameObject
         {
-            get { return _gameObject; }
+            get { return _coreGameObject; }
         }
 
         public Transform transform
         {
-            get { return _gameObject != null ? _gameObject._transform : null; }
+            get { return _coreGameObject != null ? _coreGameObject._transform : null; }
         }
 
         public override string name
         {
-            get { return _gameObject != null ? _gameObject.name : base.name; }
+            get { return _coreGameObject != null ? _coreGameObject.name : base.name; }
             set
             {
-                if (_gameObject != null)
+                if (_coreGameObject != null)
                 {
-                    _gameObject.name = value;
+                    _coreGameObject.name = value;
                 }
                 else
                 {
@@ -41,8 +41,8 @@ namespace UnityEngine
 
         public string tag
         {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
+            get { return _coreGameObject.tag; }
+            set { _coreGameObject.tag = value; }
         }
 
         internal virtual bool IsEnabledForLifecycle
@@ -50,26 +50,26 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
+        public bool CompareTag(string tag) { return _coreGameObject.CompareTag(tag); }
 
-        public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return _gameObject.TryGetComponent(out component); }
-        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
-        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type, false); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) { return _gameObject.GetComponentInChildren(type, includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
-        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(false); }
-        public T GetComponentInParent<T>(bool includeInactive) { return _gameObject.GetComponentInParent<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type, false); }
-        public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInParent(type, includeInactive); }
+        public T GetComponent<T>() { return _coreGameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return _coreGameObject.GetComponent(type); }
+        public bool TryGetComponent<T>(out T component) { return _coreGameObject.TryGetComponent(out component); }
+        public T[] GetComponents<T>() { return _coreGameObject.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return _coreGameObject.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return _coreGameObject.GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return _coreGameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return _coreGameObject.GetComponentInChildren(type, false); }
+        public Component GetComponentInChildren(Type type, bool includeInactive) { return _coreGameObject.GetComponentInChildren(type, includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return _coreGameObject.GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _coreGameObject.GetComponentsInChildren<T>(includeInactive); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _coreGameObject.GetComponentsInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return _coreGameObject.GetComponentInParent<T>(false); }
+        public T GetComponentInParent<T>(bool includeInactive) { return _coreGameObject.GetComponentInParent<T>(includeInactive); }
+        public Component GetComponentInParent(Type type) { return _coreGameObject.GetComponentInParent(type, false); }
+        public T[] GetComponentsInParent<T>() { return _coreGameObject.GetComponentsInParent<T>(false); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return _coreGameObject.GetComponentsInParent<T>(includeInactive); }
+        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return _coreGameObject.GetComponentsInParent(type, includeInactive); }
 
         internal override void DestroyNow()
         {
@@ -91,7 +91,7 @@ namespace UnityEngine
                     return;
                 }
                 _enabled = value;
-                if (_gameObject != null)
+                if (_coreGameObject != null)
                 {
                     Runtime.Refresh(this);
                 }
@@ -100,7 +100,7 @@ namespace UnityEngine
 
         public bool isActiveAndEnabled
         {
-            get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; }
+            get { return _enabled && _coreGameObject != null && _coreGameObject.activeInHierarchy; }
         }
 
         internal override bool IsEnabledForLifecycle
@@ -117,7 +117,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
+        internal readonly List<Coroutine> _coreCoroutines = new List<Coroutine>();
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -125,7 +125,7 @@ namespace UnityEngine
             {
                 throw new NullReferenceException("routine is null");
             }
-            if (_gameObject == null || !_gameObject.IsLive)
+            if (_coreGameObject == null || !_coreGameObject.IsLive)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
@@ -143,7 +143,7 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine)
         {
-            foreach (Coroutine c in _coroutines.ToArray())
+            foreach (Coroutine c in _coreCoroutines.ToArray())
             {
                 if (ReferenceEquals(c.Routine, routine))
                 {
@@ -154,7 +154,7 @@ namespace UnityEngine
 
         public void StopAllCoroutines()
         {
-            foreach (Coroutine c in _coroutines.ToArray())
+            foreach (Coroutine c in _coreCoroutines.ToArray())
             {
                 c.Stop();
             }

@@ -65,9 +65,9 @@ namespace UnityEngine
 
                 foreach (Component c in Runtime.ComponentsSnapshot())
                 {
-                    if (!c._destroyed && c._live && !c._started)
+                    if (!c._coreDestroyed && c._coreLive && !c._coreStarted)
                     {
-                        c._started = true;
+                        c._coreStarted = true;
                         object result = Runtime.Call(c, LifecycleMethods.Of(c.GetType()).Start);
                         System.Collections.IEnumerator routine = result as System.Collections.IEnumerator;
                         MonoBehaviour mb = c as MonoBehaviour;
@@ -79,7 +79,7 @@ namespace UnityEngine
                 }
                 foreach (Component c in Runtime.ComponentsSnapshot())
                 {
-                    if (!c._destroyed && c._live && c._started)
+                    if (!c._coreDestroyed && c._coreLive && c._coreStarted)
                     {
                         Runtime.Call(c, LifecycleMethods.Of(c.GetType()).Update);
                     }
@@ -89,7 +89,7 @@ namespace UnityEngine
                 RaiseOnFrame();
                 foreach (Component c in Runtime.ComponentsSnapshot())
                 {
-                    if (!c._destroyed && c._live && c._started)
+                    if (!c._coreDestroyed && c._coreLive && c._coreStarted)
                     {
                         Runtime.Call(c, LifecycleMethods.Of(c.GetType()).LateUpdate);
                     }

@@ -39,7 +39,7 @@ namespace UnityEngine
             _isAsset = isAsset;
             _sceneHandle = SceneManager.ActiveSceneHandle;
             _transform = new RectTransform();
-            _transform._gameObject = this;
+            _transform._coreGameObject = this;
             _components.Add(_transform);
             Runtime.RegisterGameObject(this);
         }
@@ -81,7 +81,7 @@ namespace UnityEngine
         {
             get
             {
-                if (_destroyed)
+                if (_coreDestroyed)
                 {
                     return false;
                 }
@@ -107,7 +107,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (_destroyed || _activeSelf == value)
+            if (_coreDestroyed || _activeSelf == value)
             {
                 return;
             }
@@ -134,7 +134,7 @@ namespace UnityEngine
         {
             foreach (Component c in _components)
             {
-                if (!c._destroyed && type.IsInstanceOfType(c))
+                if (!c._coreDestroyed && type.IsInstanceOfType(c))
                 {
                     return c;
                 }
@@ -254,13 +254,13 @@ namespace UnityEngine
 
         private static void CollectInto(GameObject go, Type type, bool children, bool includeInactive, bool firstOnly, List<Component> result)
         {
-            if (go._destroyed || (!includeInactive && !go.activeInHierarchy))
+            if (go._coreDestroyed || (!includeInactive && !go.activeInHierarchy))
             {
                 return;
             }
             foreach (Component c in go._components)
             {
-                if (!c._destroyed && type.IsInstanceOfType(c))
+                if (!c._coreDestroyed && type.IsInstanceOfType(c))
                 {
                     result.Add(c);
                     if (firstOnly)
@@ -295,7 +295,7 @@ namespace UnityEngine
                 }
                 foreach (Component c in go._components)
                 {
-                    if (!c._destroyed && type.IsInstanceOfType(c))
+                    if (!c._coreDestroyed && type.IsInstanceOfType(c))
                     {
                         result.Add(c);
                         if (firstOnly)

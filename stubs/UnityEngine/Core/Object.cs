@@ -7,16 +7,16 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int _nextInstanceId = 1;
+        private static int _nextInstanceId;
 
         private readonly int _instanceId;
         private string _name = "";
-        internal bool _destroyed;
-        internal bool _pendingDestroy;
+        internal bool _coreDestroyed;
+        internal bool _corePendingDestroy;
 
         public Object()
         {
-            _instanceId = _nextInstanceId++;
+            _instanceId = System.Threading.Interlocked.Increment(ref _nextInstanceId);
         }
 
         public virtual string name
@@ -34,12 +34,12 @@ namespace UnityEngine
 
         internal bool IsDestroyed
         {
-            get { return _destroyed; }
+            get { return _coreDestroyed; }
         }
 
         public override string ToString()
         {
-            return _destroyed ? "null" : name + " (" + GetType().FullName + ")";
+            return _coreDestroyed ? "null" : name + " (" + GetType().FullName + ")";
         }
 
         public override bool Equals(object other)
@@ -59,8 +59,8 @@ namespace UnityEngine
 
         public static bool operator ==(Object x, Object y)
         {
-            bool xNull = ReferenceEquals(x, null) || x._destroyed;
-            bool yNull = ReferenceEquals(y, null) || y._destroyed;
+            bool xNull = ReferenceEquals(x, null) || x._coreDestroyed;
+            bool yNull = ReferenceEquals(y, null) || y._coreDestroyed;
             if (xNull || yNull)
             {
                 return xNull && yNull;
@@ -75,7 +75,7 @@ namespace UnityEngine
 
         public static implicit operator bool(Object exists)
         {
-            return !ReferenceEquals(exists, null) && !exists._destroyed;
+            return !ReferenceEquals(exists, null) && !exists._coreDestroyed;
         }
 
         // Copy of a non-GameObject, non-Component object (ScriptableObject, texture, material...): a shallow
@@ -84,8 +84,8 @@ namespace UnityEngine
         {
             Object copy = (Object)MemberwiseClone();
             typeof(Object).GetField("_instanceId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(copy, _nextInstanceId++);
-            copy._pendingDestroy = false;
+                .SetValue(copy, System.Threading.Interlocked.Increment(ref _nextInstanceId));
+            copy._corePendingDestroy = false;
             Serialization.CopyFields(this, copy, new Dictionary<Object, Object>());
             return copy;
         }
@@ -93,7 +93,7 @@ namespace UnityEngine
         // Hook run when the object is really destroyed (end of frame or DestroyImmediate).
         internal virtual void DestroyNow()
         {
-            _destroyed = true;
+            _coreDestroyed = true;
         }
 
         public static T Instantiate<T>(T original) where T : Object

@@ -24,7 +24,13 @@ namespace UnityEngine.Internal
         public static LifecycleMethods Of(Type type)
         {
             LifecycleMethods m;
-            if (!_cache.TryGetValue(type, out m))
+            lock (_cache)
+            {
+                if (_cache.TryGetValue(type, out m))
+                {
+                    return m;
+                }
+            }
             {
                 m = new LifecycleMethods();
                 m.Awake = Find(type, "Awake", Type.EmptyTypes);
@@ -36,7 +42,10 @@ namespace UnityEngine.Internal
                 m.OnDestroy = Find(type, "OnDestroy", Type.EmptyTypes);
                 m.OnApplicationPause = Find(type, "OnApplicationPause", new[] { typeof(bool) });
                 m.OnApplicationQuit = Find(type, "OnApplicationQuit", Type.EmptyTypes);
-                _cache[type] = m;
+                lock (_cache)
+                {
+                    _cache[type] = m;
+                }
             }
             return m;
         }
@@ -76,7 +85,7 @@ namespace UnityEngine.Internal
         {
             foreach (GameObject go in _gameObjects.ToArray())
             {
-                if (!go._destroyed)
+                if (!go._coreDestroyed)
                 {
                     yield return go;
                 }
@@ -94,7 +103,7 @@ namespace UnityEngine.Internal
             bool wantGameObject = type == typeof(GameObject);
             foreach (GameObject go in _gameObjects.ToArray())
             {
-                if (go._destroyed || !go.IsLive)
+                if (go._coreDestroyed || !go.IsLive)
                 {
                     continue;
                 }
@@ -109,7 +118,7 @@ namespace UnityEngine.Internal
                 }
                 foreach (Component c in go._components.ToArray())
                 {
-                    if (!c._destroyed && type.IsInstanceOfType(c))
+                    if (!c._coreDestroyed && type.IsInstanceOfType(c))
                     {
                         yield return c;
                         if (firstOnly)
@@ -144,7 +153,7 @@ namespace UnityEngine.Internal
 
         internal static Component AddComponent(GameObject go, Type type, int depth, bool applyDefaults)
         {
-            if (go == null || go._destroyed)
+            if (go == null || go._coreDestroyed)
             {
                 throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
             }
@@ -173,7 +182,7 @@ namespace UnityEngine.Internal
                 }
             }
             Component c = (Component)Serialization.CreateInstance(type);
-            c._gameObject = go;
+            c._coreGameObject = go;
             go._components.Add(c);
             _components.Add(c);
             if (applyDefaults)
@@ -187,7 +196,7 @@ namespace UnityEngine.Internal
         // Attaches an already made component (Instantiate, prefab loading) without running anything.
         internal static void AttachSilently(GameObject go, Component c)
         {
-            c._gameObject = go;
+            c._coreGameObject = go;
             go._components.Add(c);
             _components.Add(c);
         }
@@ -195,44 +204,44 @@ namespace UnityEngine.Internal
         // Brings a component's lifecycle in line with its state: Awake once when first live, OnEnable/OnDisable on changes.
         internal static void Refresh(Component c)
         {
-            if (c._destroyed || c._gameObject == null || c is Transform)
+            if (c._coreDestroyed || c._coreGameObject == null || c is Transform)
             {
                 return;
             }
-            GameObject go = c._gameObject;
+            GameObject go = c._coreGameObject;
             if (!go.IsLive)
             {
-                if (c._live)
+                if (c._coreLive)
                 {
-                    c._live = false;
+                    c._coreLive = false;
                     Call(c, LifecycleMethods.Of(c.GetType()).OnDisable);
                 }
                 MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null && mb._coroutines.Count > 0)
+                if (mb != null && mb._coreCoroutines.Count > 0)
                 {
                     mb.StopAllCoroutines();
                 }
                 return;
             }
             LifecycleMethods m = LifecycleMethods.Of(c.GetType());
-            if (!c._awoken)
+            if (!c._coreAwoken)
             {
-                c._awoken = true;
+                c._coreAwoken = true;
                 Call(c, m.Awake);
-                if (c._destroyed || !go.IsLive)
+                if (c._coreDestroyed || !go.IsLive)
                 {
                     return;
                 }
             }
             bool want = c.IsEnabledForLifecycle;
-            if (want && !c._live)
+            if (want && !c._coreLive)
             {
-                c._live = true;
+                c._coreLive = true;
                 Call(c, m.OnEnable);
             }
-            else if (!want && c._live)
+            else if (!want && c._coreLive)
             {
-                c._live = false;
+                c._coreLive = false;
                 Call(c, m.OnDisable);
             }
         }
@@ -268,13 +277,13 @@ namespace UnityEngine.Internal
 
         internal static void QueueDestroy(Object obj, float delay)
         {
-            if (obj._pendingDestroy && delay <= 0f)
+            if (obj._corePendingDestroy && delay <= 0f)
             {
                 return;
             }
             if (delay <= 0f)
             {
-                obj._pendingDestroy = true;
+                obj._corePendingDestroy = true;
             }
             _destroyQueue.Add(new KeyValuePair<Object, double>(obj, Engine.TimeNow + Math.Max(0f, delay)));
         }
@@ -303,7 +312,7 @@ namespace UnityEngine.Internal
 
         internal static void DestroyObjectNow(Object obj)
         {
-            if (ReferenceEquals(obj, null) || obj._destroyed)
+            if (ReferenceEquals(obj, null) || obj._coreDestroyed)
             {
                 return;
             }
@@ -331,9 +340,9 @@ namespace UnityEngine.Internal
             CollectComponents(go, comps);
             foreach (Component c in comps)
             {
-                if (c._live && !c._destroyed)
+                if (c._coreLive && !c._coreDestroyed)
                 {
-                    c._live = false;
+                    c._coreLive = false;
                     Call(c, LifecycleMethods.Of(c.GetType()).OnDisable);
                 }
                 MonoBehaviour mb = c as MonoBehaviour;
@@ -345,7 +354,7 @@ namespace UnityEngine.Internal
             }
             foreach (Component c in comps)
             {
-                if (c._awoken && !c._destroyed && !(c is Transform))
+                if (c._coreAwoken && !c._coreDestroyed && !(c is Transform))
                 {
                     Call(c, LifecycleMethods.Of(c.GetType()).OnDestroy);
                 }
@@ -358,18 +367,18 @@ namespace UnityEngine.Internal
             }
             foreach (Component c in comps)
             {
-                c._destroyed = true;
+                c._coreDestroyed = true;
             }
             foreach (GameObject o in objects)
             {
-                o._destroyed = true;
+                o._coreDestroyed = true;
             }
             _needsCompaction = true;
         }
 
         internal static void DestroyComponentNow(Component c)
         {
-            if (c._destroyed)
+            if (c._coreDestroyed)
             {
                 return;
             }
@@ -378,9 +387,9 @@ namespace UnityEngine.Internal
                 Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
                 return;
             }
-            if (c._live)
+            if (c._coreLive)
             {
-                c._live = false;
+                c._coreLive = false;
                 Call(c, LifecycleMethods.Of(c.GetType()).OnDisable);
             }
             MonoBehaviour mb = c as MonoBehaviour;
@@ -389,15 +398,15 @@ namespace UnityEngine.Internal
                 mb.StopAllCoroutines();
                 Scheduler.CancelInvoke(mb, null);
             }
-            if (c._awoken)
+            if (c._coreAwoken)
             {
                 Call(c, LifecycleMethods.Of(c.GetType()).OnDestroy);
             }
-            if (c._gameObject != null)
+            if (c._coreGameObject != null)
             {
-                c._gameObject._components.Remove(c);
+                c._coreGameObject._components.Remove(c);
             }
-            c._destroyed = true;
+            c._coreDestroyed = true;
             _needsCompaction = true;
         }
 
@@ -408,15 +417,15 @@ namespace UnityEngine.Internal
                 return;
             }
             _needsCompaction = false;
-            _gameObjects.RemoveAll(g => g._destroyed);
-            _components.RemoveAll(c => c._destroyed);
+            _gameObjects.RemoveAll(g => g._coreDestroyed);
+            _components.RemoveAll(c => c._coreDestroyed);
         }
 
         internal static void SendToLive(Func<LifecycleMethods, MethodInfo> pick, params object[] args)
         {
             foreach (Component c in ComponentsSnapshot())
             {
-                if (!c._destroyed && c._live)
+                if (!c._coreDestroyed && c._coreLive)
                 {
                     Call(c, pick(LifecycleMethods.Of(c.GetType())), args);
                 }
@@ -428,14 +437,14 @@ namespace UnityEngine.Internal
         {
             foreach (GameObject go in _gameObjects.ToArray())
             {
-                if (!go._destroyed && go._transform._parent == null)
+                if (!go._coreDestroyed && go._transform._parent == null)
                 {
                     DestroyGameObjectNow(go);
                 }
             }
             foreach (GameObject go in _gameObjects.ToArray())
             {
-                if (!go._destroyed)
+                if (!go._coreDestroyed)
                 {
                     DestroyGameObjectNow(go);
                 }
@@ -452,7 +461,7 @@ namespace UnityEngine.Internal
             List<GameObject> list = new List<GameObject>();
             foreach (GameObject go in _gameObjects)
             {
-                if (!go._destroyed && go._transform._parent == null && !go._isAsset && go._sceneHandle == handle)
+                if (!go._coreDestroyed && go._transform._parent == null && !go._isAsset && go._sceneHandle == handle)
                 {
                     list.Add(go);
                 }

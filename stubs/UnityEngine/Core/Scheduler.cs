@@ -17,14 +17,14 @@ namespace UnityEngine.Internal
             public bool Cancelled;
         }
 
-        private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
+        private static readonly List<Coroutine> _coreCoroutines = new List<Coroutine>();
         private static readonly List<PendingInvoke> _invokes = new List<PendingInvoke>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine co = new Coroutine(owner, routine);
-            owner._coroutines.Add(co);
-            _coroutines.Add(co);
+            owner._coreCoroutines.Add(co);
+            _coreCoroutines.Add(co);
             Advance(co);
             return co;
         }
@@ -113,13 +113,13 @@ namespace UnityEngine.Internal
         private static bool OwnerAlive(Coroutine co)
         {
             MonoBehaviour o = co.Owner;
-            return !ReferenceEquals(o, null) && !o._destroyed && o._gameObject != null && o._gameObject.IsLive;
+            return !ReferenceEquals(o, null) && !o._coreDestroyed && o._coreGameObject != null && o._coreGameObject.IsLive;
         }
 
         // The coroutine step of a frame: resumes each coroutine whose wait is over.
         internal static void RunCoroutines()
         {
-            foreach (Coroutine co in _coroutines.ToArray())
+            foreach (Coroutine co in _coreCoroutines.ToArray())
             {
                 if (co.Done || co.WaitEndOfFrame)
                 {
@@ -150,12 +150,12 @@ namespace UnityEngine.Internal
                 }
                 Advance(co);
             }
-            _coroutines.RemoveAll(c => c.Done);
+            _coreCoroutines.RemoveAll(c => c.Done);
         }
 
         internal static void RunEndOfFrame()
         {
-            foreach (Coroutine co in _coroutines.ToArray())
+            foreach (Coroutine co in _coreCoroutines.ToArray())
             {
                 if (co.Done || !co.WaitEndOfFrame)
                 {
@@ -168,7 +168,7 @@ namespace UnityEngine.Internal
                 }
                 Advance(co);
             }
-            _coroutines.RemoveAll(c => c.Done);
+            _coreCoroutines.RemoveAll(c => c.Done);
         }
 
         internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
@@ -207,7 +207,7 @@ namespace UnityEngine.Internal
                 {
                     continue;
                 }
-                if (p.Target._destroyed)
+                if (p.Target._coreDestroyed)
                 {
                     p.Cancelled = true;
                     continue;
@@ -247,11 +247,11 @@ namespace UnityEngine.Internal
 
         internal static void Clear()
         {
-            foreach (Coroutine co in _coroutines.ToArray())
+            foreach (Coroutine co in _coreCoroutines.ToArray())
             {
                 co.Stop();
             }
-            _coroutines.Clear();
+            _coreCoroutines.Clear();
             _invokes.Clear();
         }
     }

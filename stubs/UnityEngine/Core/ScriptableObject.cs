@@ -55,7 +55,7 @@ namespace UnityEngine
             return Load(path, typeof(Object));
         }
 
-        // Reads <AppContext.BaseDirectory>/Resources/<path>.json: a ScriptableObject's fields, or a prefab tree.
+        // Reads <AppContext.BaseDirectory>/Resources/<path>.json: a ScriptableObject's (or other asset's) fields, or a prefab tree.
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null || systemTypeInstance == null)
@@ -95,6 +95,11 @@ namespace UnityEngine
                     || typeof(Component).IsAssignableFrom(systemTypeInstance) || systemTypeInstance.IsInterface)
                 {
                     asset = PrefabLoader.FromJson(json, name);
+                }
+                else if (typeof(Object).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract)
+                {
+                    asset = Serialization.ReadAsset(json, systemTypeInstance, null);
+                    asset.name = name;
                 }
                 else
                 {

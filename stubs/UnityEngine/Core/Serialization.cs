@@ -88,7 +88,7 @@ namespace UnityEngine.Internal
             {
                 return false;
             }
-            return t.IsSerializable;
+            return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         private static bool IsSerializableFieldType(Type t)
@@ -129,7 +129,7 @@ namespace UnityEngine.Internal
             {
                 foreach (FieldInfo f in t.GetFields(DeclaredInstance))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || f.IsLiteral)
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral)
                     {
                         continue;
                     }
@@ -181,7 +181,7 @@ namespace UnityEngine.Internal
                     {
                         list.Add(f);
                     }
-                    else if (IsStubType(t) && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    else if (IsStubType(t) && !f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                     {
                         list.Add(f);
                     }
@@ -195,7 +195,7 @@ namespace UnityEngine.Internal
             return result;
         }
 
-        // The never-null rule, applied before Awake: [Serializable] classes, lists and arrays get empty instances; for the
+        // The never-null rule, applied before Awake: strings, [Serializable] classes, lists and arrays get empty values; for the
         // game's own components a null Component/GameObject field gets a new child object holding that component.
         internal static void ApplyDefaults(object target, GameObject owner, int depth)
         {
@@ -249,6 +249,10 @@ namespace UnityEngine.Internal
 
         private static object MakeDefault(Type ft, string fieldName, GameObject owner, int depth, int nest, bool fillViews)
         {
+            if (ft == typeof(string))
+            {
+                return string.Empty;
+            }
             if (ft.IsArray)
             {
                 return Array.CreateInstance(ft.GetElementType(), 0);
@@ -275,7 +279,8 @@ namespace UnityEngine.Internal
             {
                 return NewChild(owner, fieldName);
             }
-            if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters)
+            if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters
+                && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour))
             {
                 GameObject child = NewChild(owner, fieldName);
                 if (typeof(Transform).IsAssignableFrom(ft))
@@ -521,6 +526,11 @@ namespace UnityEngine.Internal
                 made.name = type.Name;
                 return made;
             }
+            else if (o != null && !type.IsAbstract && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+            {
+                // An asset written in place (a material, a texture...): its fields.
+                return ReadAsset(o, type, resolver);
+            }
             else if (tok.Type == JTokenType.String)
             {
                 resourcePath = tok.Value<string>();
@@ -536,6 +546,19 @@ namespace UnityEngine.Internal
             }
             Debug.LogWarning("Prefab data: cannot read a " + type.Name + " from " + tok.ToString(Newtonsoft.Json.Formatting.None));
             return null;
+        }
+
+        // A non-scene asset (not a GameObject, Component or ScriptableObject) from the JSON object of its fields.
+        internal static Object ReadAsset(JObject fields, Type type, RefResolver resolver)
+        {
+            Object made = (Object)CreateInstance(type);
+            Populate(made, fields, resolver);
+            ApplyDefaults(made, null, 0);
+            if (string.IsNullOrEmpty(made.name))
+            {
+                made.name = type.Name;
+            }
+            return made;
         }
 
         // Unity value types written as arrays: [x,y(,z,w)], colours [r,g,b(,a)] or "#RRGGBB", bounds [cx,cy,cz,sx,sy,sz].
@@ -704,7 +727,7 @@ namespace UnityEngine.Internal
                 CopyAllFields(v, copy, map, nest + 1);
                 return copy;
             }
-            if (v is IDictionary && IsSerializableClass(t))
+            if (v is IDictionary && t.GetConstructor(Type.EmptyTypes) != null)
             {
                 IDictionary copy = (IDictionary)CreateInstance(t);
                 foreach (DictionaryEntry e in (IDictionary)v)
@@ -738,7 +761,7 @@ namespace UnityEngine.Internal
             {
                 foreach (FieldInfo f in t.GetFields(DeclaredInstance))
                 {
-                    if (f.IsLiteral || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType))
                     {
                         continue;
                     }

@@ -65,7 +65,7 @@ namespace UnityEngine
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            if (ReferenceEquals(parent, null) || parent._destroyed)
+            if (ReferenceEquals(parent, null) || parent._coreDestroyed)
             {
                 parent = null;
             }

@@ -41,7 +41,7 @@ namespace UnityEngine
             Stack.Clear();
             if (!ReferenceEquals(Owner, null))
             {
-                Owner._coroutines.Remove(this);
+                Owner._coreCoroutines.Remove(this);
             }
         }
     }

@@ -285,23 +285,16 @@ namespace UnityEngine.SceneManagement
         // Called by Engine.Step at the start of a frame: performs the loads asked for before it.
         internal static void ProcessPending()
         {
-            if (_pending.Count == 0)
+            int count = _pending.Count;
+            for (int i = 0; i < count && _pending.Count > 0; i++)
             {
-                return;
-            }
-            PendingLoad[] now = _pending.ToArray();
-            foreach (PendingLoad p in now)
-            {
+                PendingLoad p = _pending[0];
                 if (p.Operation != null && !p.Operation.allowSceneActivation)
                 {
                     p.Operation.Progress(0.9f);
-                    if (_pending.IndexOf(p) == 0)
-                    {
-                        return;
-                    }
-                    continue;
+                    return;
                 }
-                _pending.Remove(p);
+                _pending.RemoveAt(0);
                 Load(p.Scene, p.Mode);
                 if (p.Operation != null)
                 {
@@ -317,7 +310,7 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (GameObject go in Runtime.AllGameObjects())
                 {
-                    if (!go._destroyed && go._transform._parent == null && !go._isAsset && !go._dontDestroyOnLoad)
+                    if (!go._coreDestroyed && go._transform._parent == null && !go._isAsset && !go._dontDestroyOnLoad)
                     {
                         Runtime.DestroyNow(go);
                     }

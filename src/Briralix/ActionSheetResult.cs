@@ -1,0 +1,9 @@
+namespace Briralix
+{
+    public enum ActionSheetResult
+    {
+        Photo,
+        Video,
+        Cancel
+    }
+}

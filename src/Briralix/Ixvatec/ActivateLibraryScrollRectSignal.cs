@@ -1,0 +1,6 @@
+namespace Briralix.Ixvatec
+{
+    public class ActivateLibraryScrollRectSignal
+    {
+    }
+}

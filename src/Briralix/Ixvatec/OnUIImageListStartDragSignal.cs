@@ -1,0 +1,12 @@
+namespace Briralix.Ixvatec
+{
+    public class OnUIImageListStartDragSignal
+    {
+        public readonly string ListType;
+
+        public OnUIImageListStartDragSignal(string listType)
+        {
+            ListType = listType;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Briralix.Ixvatec
+{
+    public class ShowRateUsDialogSignal
+    {
+        public readonly bool UseNativeRateUs;
+        public readonly bool Force;
+
+        public ShowRateUsDialogSignal(bool useNativeRateUs, bool force)
+        {
+            UseNativeRateUs = useNativeRateUs;
+            Force = force;
+        }
+    }
+}

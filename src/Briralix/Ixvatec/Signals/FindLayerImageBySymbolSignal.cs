@@ -1,0 +1,12 @@
+namespace Briralix.Ixvatec.Signals
+{
+    public class FindLayerImageBySymbolSignal
+    {
+        public readonly LayerSymbolItem SymbolItem;
+
+        public FindLayerImageBySymbolSignal(LayerSymbolItem symbolItem)
+        {
+            SymbolItem = symbolItem;
+        }
+    }
+}

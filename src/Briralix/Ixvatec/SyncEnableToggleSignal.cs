@@ -1,0 +1,12 @@
+namespace Briralix.Ixvatec
+{
+    public class SyncEnableToggleSignal
+    {
+        public readonly bool Value;
+
+        public SyncEnableToggleSignal(bool value)
+        {
+            Value = value;
+        }
+    }
+}
