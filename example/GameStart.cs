@@ -71,9 +71,12 @@ namespace Example
             root.AddComponent<EventSystem>();
             foreach (var type in setup.Components)
             {
-                var item = new GameObject(type.Name);
+                // a view whose serialized settings the scene holds comes from its prefab resource, else from its type alone
+                var prefab = Resources.Load<GameObject>(type.Name);
+                var item = prefab != null ? UnityEngine.Object.Instantiate(prefab) : new GameObject(type.Name);
+                item.name = type.Name;
                 item.transform.SetParent(root.transform, false);
-                var component = item.AddComponent(type);
+                var component = item.GetComponent(type) ?? item.AddComponent(type);
                 if (component is Camera) item.tag = "MainCamera";
                 item.AddComponent<ZenjectBinding>().Components = new[] { component };
             }

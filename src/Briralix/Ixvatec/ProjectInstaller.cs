@@ -16,6 +16,10 @@ namespace Briralix.Ixvatec
             Container.BindInterfacesAndSelfTo<TexturesManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<StorageManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<FileManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<BackButtonManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<AudioManager>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
+            Container.DeclareSignal<OnPlayAudioClipSignal>().OptionalSubscriber();
+            Container.DeclareSignal<OnStopAudioClipSignal>().OptionalSubscriber();
 
 
         }

@@ -113,6 +113,18 @@ namespace Briralix.Ixvatec
             }
         }
 
+        protected override void CanUseChecker(Action action)
+        {
+            if (CanUse)
+            {
+                action();
+            }
+            else
+            {
+                OnAddClick();
+            }
+        }
+
         protected override void OnSetSymbol(LayerSymbolItem symbol)
         {
             if (!ReferenceEquals(symbol, _symbol) || CanUse)

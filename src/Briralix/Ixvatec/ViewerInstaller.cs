@@ -12,6 +12,8 @@ namespace Briralix.Ixvatec
             Container.BindInterfacesAndSelfTo<VibroManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<ScreenCaptureManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<SceneLoader>().AsSingle();
+            Container.BindInterfacesAndSelfTo<AdsManager>().FromComponentInNewPrefabResource(AdsManager.PrefabName).AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<UIPaidBannerManager>().FromComponentInNewPrefabResource(UIPaidBannerManager.PrefabName).AsSingle().NonLazy();
             Container.Bind<UISplashScreen>().FromInstance(UISplashScreen.Instance).AsSingle();
         }
     }
