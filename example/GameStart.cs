@@ -45,10 +45,11 @@ namespace Example
 
         public DiContainer ProjectContainer => ProjectContext.Instance.Container;
 
-        public static GameStart Boot()
+        public static GameStart Boot(Action<GameConfig> configure = null)
         {
             var start = new GameStart();
             start.GameConfig = Resources.Load<GameConfig>("GameConfig");
+            if (configure != null) configure(start.GameConfig);
             ProjectContext.Create(container => container.BindInstance(start.GameConfig), ProjectInstallers);
             foreach (var scene in start.GameConfig.Scenes.OrderBy(s => s.Key))
             {

@@ -1,7 +1,13 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Briralix.Ixvatec;
 using Example;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 
@@ -13,6 +19,7 @@ namespace Tests
     public abstract class TestGame : IDisposable
     {
         protected readonly string DataPath;
+        private Process _server;
 
         protected TestGame()
         {
@@ -20,17 +27,109 @@ namespace Tests
             ProjectContext.Reset();
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+            Server = "http://127.0.0.1:" + FreePort();
         }
 
+        // The content server the game is pointed at (started only by StartServer).
+        protected string Server { get; private set; }
+
+        protected static string ServerData => Path.Combine(AppContext.BaseDirectory, "data");
+
+        // Starts the server stand-in on Server, with a copy of its sample data whose server list names Server
+        // (or with the given data folder).
+        protected void StartServer(string dataFolder = null)
+        {
+            if (dataFolder == null)
+            {
+                dataFolder = CopyServerData(Server);
+            }
+
+            var port = new Uri(Server).Port;
+            _server = Process.Start(new ProcessStartInfo("dotnet",
+                $"\"{Path.Combine(AppContext.BaseDirectory, "GameServerStub.dll")}\" {port} \"{dataFolder}\"")
+            {
+                RedirectStandardOutput = true
+            });
+            _server.StandardOutput.ReadLine();
+        }
+
+        protected string CopyServerData(params string[] servers)
+        {
+            var data = Path.Combine(DataPath, "server");
+            foreach (var file in Directory.GetFiles(ServerData, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(data, Path.GetRelativePath(ServerData, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+
+            File.WriteAllText(Path.Combine(data, "db", "servers.json"), "{\"servers\":[\"" + string.Join("\",\"", servers) + "\"]}");
+            return data;
+        }
+
+        protected void StopServer()
+        {
+            if (_server == null) return;
+            _server.Kill();
+            _server.WaitForExit();
+            _server = null;
+        }
+
+        protected static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        // Boots the game against Server; a new player accepts the terms of use.
         protected GameStart Boot()
         {
-            return GameStart.Boot();
+            var game = GameStart.Boot(config => config.DefaultServer = Server);
+            RunUntil(() => GameStart.FindByPath("UIGdprWindow/_acceptButton") != null || SceneManager.GetActiveScene().name == "Menu");
+            if (SceneManager.GetActiveScene().name != "Menu")
+            {
+                game.Click("UIGdprWindow/_acceptButton");
+            }
+
+            RunUntil(() => SceneManager.GetActiveScene().name == "Menu");
+            Engine.Run(1f);
+            return game;
         }
+
+        // Runs frames until the condition holds (at most 20 simulated seconds).
+        protected static void RunUntil(Func<bool> condition)
+        {
+            for (var i = 0; i < 1200 && !condition(); i++)
+            {
+                Engine.Step();
+            }
+        }
+
+        protected void Restart(GameStart game)
+        {
+            game.Quit();
+            ProjectContext.Reset();
+            RuntimeGameConfig.IsInitialized = false;
+            RuntimeGameConfig.Server = null;
+        }
+
+        protected static T Resolve<T>()
+        {
+            return ProjectContext.Instance.Container.Resolve<T>();
+        }
+
+        protected string SavePath(string fileName) => Path.Combine(DataPath, "data", fileName);
 
         public virtual void Dispose()
         {
+            StopServer();
             Engine.Reset();
             ProjectContext.Reset();
+            RuntimeGameConfig.IsInitialized = false;
+            RuntimeGameConfig.Server = null;
             try
             {
                 Directory.Delete(DataPath, true);

@@ -5,6 +5,8 @@ namespace Briralix.Extensions
     {
         UIGdprWindow = 0,
         UIPremiumImageBanner = 1,
-        UISubscriptionResultBanner = 2
+        UISubscriptionResultBanner = 2,
+        UIBusterAddMenu = 3,
+        UIAllInDialog = 4
     }
 }

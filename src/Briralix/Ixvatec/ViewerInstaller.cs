@@ -1,3 +1,6 @@
+using EnumsNET;
+using Briralix.Extensions;
+using Briralix.Flow;
 using Zenject;
 
 namespace Briralix.Ixvatec
@@ -12,8 +15,15 @@ namespace Briralix.Ixvatec
             Container.BindInterfacesAndSelfTo<VibroManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<ScreenCaptureManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<SceneLoader>().AsSingle();
+            Container.DeclareSignal<AdsBannerViewSignal>().OptionalSubscriber();
+            Container.DeclareSignal<OnInterstitialClosedSignal>().OptionalSubscriber();
+            Container.DeclareSignal<OnRewardedVideoLoadedSignal>().OptionalSubscriber();
+            Container.DeclareSignal<OnRewardedVideoShowSignal>().OptionalSubscriber();
             Container.BindInterfacesAndSelfTo<AdsManager>().FromComponentInNewPrefabResource(AdsManager.PrefabName).AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<UIPaidBannerManager>().FromComponentInNewPrefabResource(UIPaidBannerManager.PrefabName).AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<MagicController>().AsSingle();
+            Container.BindInterfacesAndSelfTo<UIBusterAddMenu>().FromComponentInNewPrefabResource(GameObjectsNamesEnum.UIBusterAddMenu.AsString()).AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<UIAllInDialog>().FromComponentInNewPrefabResource(GameObjectsNamesEnum.UIAllInDialog.AsString()).AsSingle().NonLazy();
             Container.Bind<UISplashScreen>().FromInstance(UISplashScreen.Instance).AsSingle();
         }
     }
