@@ -32,12 +32,12 @@ namespace Example
             {
                 GameEnums.Scenes.Menu, new SceneSetup(
                     new[] { typeof(MainMenuInstaller), typeof(ImageListInstaller), typeof(SettingsInstaller), typeof(IAPInstaller), typeof(SharingInstaller) },
-                    new[] { typeof(UIImageList), typeof(UITopBannersManager), typeof(UISettingsMenu), typeof(UIOurGamesList), typeof(CalendarController), typeof(UIWinMenu), typeof(UIBlackoutImage), typeof(UICamera) })
+                    new[] { typeof(UIImageList), typeof(UITopBannersManager), typeof(UISettingsMenu), typeof(UIOurGamesList), typeof(CalendarController), typeof(UIWinMenu), typeof(UIDeleteImageWindow), typeof(UIBlackoutImage), typeof(UICamera) })
             },
             {
                 GameEnums.Scenes.Main, new SceneSetup(
                     new[] { typeof(ViewerInstaller), typeof(SharingInstaller), typeof(IAPInstaller), typeof(ImageListInstaller) },
-                    new[] { typeof(Camera), typeof(LayerImageItem), typeof(CameraManager), typeof(ScreenshotCamera), typeof(UISymbolsPanel), typeof(SetCanvasBounds), typeof(UIViewerMenu), typeof(UIWinMenu), typeof(UITutorialMenu), typeof(UIBlackoutImage), typeof(UICamera) })
+                    new[] { typeof(CameraManager), typeof(LayerImageItem), typeof(ScreenshotCamera), typeof(UISymbolsPanel), typeof(SetCanvasBounds), typeof(UIViewerMenu), typeof(UIMusicMenu), typeof(UIWinMenu), typeof(UIDeleteImageWindow), typeof(UITutorialMenu), typeof(UIBlackoutImage), typeof(UICamera) })
             }
         };
 
@@ -74,11 +74,10 @@ namespace Example
             {
                 // a view whose serialized settings the scene holds comes from its prefab resource, else from its type alone
                 var prefab = Resources.Load<GameObject>(type.Name);
-                var item = prefab != null ? UnityEngine.Object.Instantiate(prefab) : new GameObject(type.Name);
+                var item = prefab != null ? UnityEngine.Object.Instantiate(prefab, root.transform) : new GameObject(type.Name);
                 item.name = type.Name;
                 item.transform.SetParent(root.transform, false);
                 var component = item.GetComponent(type) ?? item.AddComponent(type);
-                if (component is Camera) item.tag = "MainCamera";
                 item.AddComponent<ZenjectBinding>().Components = new[] { component };
             }
 

@@ -20,6 +20,7 @@ namespace Briralix.Ixvatec
             _deleteButton.onClick.AddListener(OnDeleteClick);
             _cancelButton.onClick.AddListener(() => gameObject.SetActive(false));
             _signalBus.Subscribe<ShowDeleteImageWindowSignal>(Open);
+            gameObject.SetActive(false);
         }
 
         private void Open(ShowDeleteImageWindowSignal signal)

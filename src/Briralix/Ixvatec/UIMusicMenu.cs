@@ -17,6 +17,7 @@ namespace Briralix.Ixvatec
         {
             _closeButton.onClick.AddListener(() => gameObject.SetActive(false));
             _signalBus.Subscribe<UnlockMusicSignal>(OnUnlockMusic);
+            gameObject.SetActive(false);
         }
 
         public void Open()
