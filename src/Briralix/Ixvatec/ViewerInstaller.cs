@@ -22,6 +22,7 @@ namespace Briralix.Ixvatec
             Container.BindInterfacesAndSelfTo<AdsManager>().FromComponentInNewPrefabResource(AdsManager.PrefabName).AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<UIPaidBannerManager>().FromComponentInNewPrefabResource(UIPaidBannerManager.PrefabName).AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<MagicController>().AsSingle();
+            Container.BindInterfacesAndSelfTo<VideoRecorder>().AsSingle();
             Container.BindInterfacesAndSelfTo<UIBusterAddMenu>().FromComponentInNewPrefabResource(GameObjectsNamesEnum.UIBusterAddMenu.AsString()).AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<UIAllInDialog>().FromComponentInNewPrefabResource(GameObjectsNamesEnum.UIAllInDialog.AsString()).AsSingle().NonLazy();
             Container.Bind<UISplashScreen>().FromInstance(UISplashScreen.Instance).AsSingle();

@@ -1,0 +1,104 @@
+using System.IO;
+using System.Linq;
+using Briralix.Ixvatec;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class ColoringTests : TestGame
+    {
+        private GameStart OpenPicture(string key)
+        {
+            StartServer();
+            var game = Boot();
+            game.Click(key + "/_button");
+            RunUntil(() => Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Engine.Run(1f);
+            return game;
+        }
+
+        private static Briralix.Ixvatec.LayerImageItem[] Regions()
+        {
+            return Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null).OrderBy(i => i.name).ToArray();
+        }
+
+        private static void TapRegion(GameStart game, Briralix.Ixvatec.LayerImageItem region)
+        {
+            var point = Camera.main.WorldToScreenPoint(region.transform.position);
+            game.Tap(new Vector2(point.x, point.y));
+            Engine.Run(0.5f);
+        }
+
+        // A saved screenshot is the signature, then a PNG.
+        private static int ScreenshotWidth(string path)
+        {
+            var bytes = File.ReadAllBytes(path);
+            var signature = GameConstants.LodePngSignature.Length;
+            Assert.Equal(GameConstants.LodePngSignature, bytes.Take(signature).ToArray());
+            var texture = new Texture2D(2, 2);
+            Assert.True(texture.LoadImage(bytes.Skip(signature).ToArray()));
+            return texture.width;
+        }
+
+        [Fact]
+        public void LibraryListsTheCategoryAndOpensAPictureInTheViewer()
+        {
+            StartServer();
+            var game = Boot();
+            var listed = Object.FindObjectsOfType<UIImageItem>().Select(i => i.name).ToArray();
+            Assert.Contains("img_cat", listed);
+            Assert.Contains("img_owl", listed);
+            Assert.DoesNotContain("img_rose", listed);
+
+            game.Click("img_cat/_button");
+            RunUntil(() => Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Assert.Equal("Main", SceneManager.GetActiveScene().name);
+            Assert.Equal("img_cat", RuntimeGameConfig.ImageItemKey);
+            Assert.Equal(new[] { "1", "2", "3" }, Object.FindObjectsOfType<UISymbolItem>().Select(s => s.SymbolItem.Key).OrderBy(k => k));
+        }
+
+        [Fact]
+        public void ColouringEveryRegionCompletesThePictureAndSavesItsScreenshots()
+        {
+            var game = OpenPicture("img_cat");
+            foreach (var symbol in Regions().GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
+            {
+                game.Click("Symbol " + symbol.Key);
+                foreach (var region in symbol)
+                {
+                    TapRegion(game, region);
+                    RunUntil(() => region.IsComplete);
+                    Assert.True(region.IsComplete, region.name);
+                }
+            }
+
+            var screenshots = Path.Combine(DataPath, "user_screenshots");
+            RunUntil(() => File.Exists(Path.Combine(screenshots, "img_cat.png")) && File.Exists(Path.Combine(screenshots, "img_cat_s.png")));
+            Engine.Run(1f);
+            Assert.True(RuntimeGameConfig.Instance.IsImageCompleted("img_cat"));
+            Assert.True(Object.FindObjectOfType<UIWinMenu>().gameObject.activeInHierarchy);
+            Assert.Equal(Screen.width, ScreenshotWidth(Path.Combine(screenshots, "img_cat.png")));
+            Assert.Equal(256, ScreenshotWidth(Path.Combine(screenshots, "img_cat_s.png")));
+        }
+
+        [Fact]
+        public void TapOnARegionOfAnotherSymbolMissesAndProgressIsSaved()
+        {
+            var game = OpenPicture("img_cat");
+            game.Click("Symbol 1");
+            var other = Regions().First(r => r.Symbol.Key == "2");
+            TapRegion(game, other);
+            Assert.False(other.IsComplete);
+            Assert.Contains("[Audio] play hitMissed (one shot)", Stubs.StubLog.Lines);
+
+            var region = Regions().First(r => r.Symbol.Key == "1");
+            TapRegion(game, region);
+            RunUntil(() => region.IsComplete && File.Exists(Path.Combine(DataPath, "progress", "img_cat.save")));
+            Assert.True(RuntimeGameConfig.Instance.IsImageInprogress("img_cat"));
+            Assert.True(File.Exists(Path.Combine(DataPath, "progress", "img_cat.save")));
+        }
+    }
+}
