@@ -27,7 +27,7 @@ namespace Example
             {
                 GameEnums.Scenes.Initialization, new SceneSetup(
                     new[] { typeof(InitializeInstaller) },
-                    new[] { typeof(UISplashScreen) })
+                    new Type[0])
             },
             {
                 GameEnums.Scenes.Menu, new SceneSetup(

@@ -99,11 +99,19 @@ namespace Tests
             return game;
         }
 
-        // Runs frames until the condition holds (at most 20 simulated seconds).
+        // Runs frames until the condition holds: at least 20 simulated seconds, and while background work (downloads,
+        // file tasks) is slow, up to 60 seconds of wall-clock time.
         protected static void RunUntil(Func<bool> condition)
         {
-            for (var i = 0; i < 1200 && !condition(); i++)
+            var clock = Stopwatch.StartNew();
+            for (var i = 0; !condition(); i++)
             {
+                if (i >= 1200)
+                {
+                    if (clock.Elapsed.TotalSeconds > 60) return;
+                    System.Threading.Thread.Sleep(5);
+                }
+
                 Engine.Step();
             }
         }

@@ -17,6 +17,7 @@ namespace Briralix.Ixvatec
             Container.BindInterfacesAndSelfTo<StorageManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<FileManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<BackButtonManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<UISplashScreen>().FromComponentInNewPrefabResource(UISplashScreen.PrefabName).AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<AudioManager>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
             Container.DeclareSignal<OnPlayAudioClipSignal>().OptionalSubscriber();
             Container.DeclareSignal<OnStopAudioClipSignal>().OptionalSubscriber();

@@ -25,7 +25,6 @@ namespace Briralix.Ixvatec
             Container.BindInterfacesAndSelfTo<VideoRecorder>().AsSingle();
             Container.BindInterfacesAndSelfTo<UIBusterAddMenu>().FromComponentInNewPrefabResource(GameObjectsNamesEnum.UIBusterAddMenu.AsString()).AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<UIAllInDialog>().FromComponentInNewPrefabResource(GameObjectsNamesEnum.UIAllInDialog.AsString()).AsSingle().NonLazy();
-            Container.Bind<UISplashScreen>().FromInstance(UISplashScreen.Instance).AsSingle();
         }
     }
 }
