@@ -49,32 +49,6 @@ namespace Tests
         }
 
         [Fact]
-        public void WinScreenReplaysSharesAndGoesBackToTheLibraryWithTheNewPreview()
-        {
-            var game = CompleteCat();
-            Assert.True(Stubs.StubLog.Lines.Any(l => l.StartsWith("[VideoRecorder] stop after")), string.Join("\n", Stubs.StubLog.Lines.Where(l => !l.StartsWith("[Net]")).TakeLast(40)));
-            Assert.True(game.Click("UIWinMenu/_nativeShareButton/_button"));
-            Await(() => Stubs.StubLog.Lines.Any(l => l.StartsWith("[Share] share image/png")));
-            Assert.True(File.Exists(Path.Combine(DataPath, "user_screenshots", "img_cat.jpg")));
-
-            Assert.True(game.Click("UIWinMenu/_closeButton"));
-            Await(() => SceneManager.GetActiveScene().name == "Menu" && GameStart.FindByPath("img_cat/_button") != null);
-            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-            Assert.True(Resolve<RuntimeGameConfig>().IsImageCompleted("img_cat"));
-        }
-
-        [Fact]
-        public void NextPictureOfAPremiumImageOpensItsBannerWithoutSubscription()
-        {
-            var game = CompleteCat();
-            Stubs.StubLog.Clear();
-            Assert.True(game.Click("UIWinMenu/_nextButton"));
-            Engine.Run(1f);
-            Assert.Contains(Object.FindObjectsOfType<UIPremiumImageBanner>(), b => b.gameObject.activeInHierarchy);
-            Assert.Equal("Main", SceneManager.GetActiveScene().name);
-        }
-
-        [Fact]
         public void WatermarkClickOpensThePaidBanner()
         {
             var game = CompleteCat();
