@@ -9,6 +9,9 @@ namespace Tests
 {
     public class SyncTests : TestGame
     {
+        private static int ServerImageCount =>
+            Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(ServerData, "db", "images.json")))["images"].Count();
+
         [Fact]
         public void StartSyncsEveryModelAndTheNextStartReadsTheSavesWithoutServer()
         {
@@ -16,7 +19,7 @@ namespace Tests
             var game = Boot();
             var config = RuntimeGameConfig.Instance;
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-            Assert.Equal(5, config.Images.Images.Count);
+            Assert.Equal(ServerImageCount, config.Images.Images.Count);
             Assert.Equal(2, config.Categories.Categories.Count);
             Assert.NotNull(config.Localization.GetLocalization("ru"));
             Assert.Equal(3, config.TopBanners.Banners.Count);
@@ -29,7 +32,7 @@ namespace Tests
             StopServer();
             Restart(game);
             Boot();
-            Assert.Equal(5, RuntimeGameConfig.Instance.Images.Images.Count);
+            Assert.Equal(ServerImageCount, RuntimeGameConfig.Instance.Images.Images.Count);
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         }
 
@@ -42,7 +45,7 @@ namespace Tests
             Boot();
 
             Assert.Equal(new[] { dead, Server }, RuntimeGameConfig.Instance.Servers.Servers.ToArray());
-            Assert.Equal(5, RuntimeGameConfig.Instance.Images.Images.Count);
+            Assert.Equal(ServerImageCount, RuntimeGameConfig.Instance.Images.Images.Count);
             Assert.Equal(Server, RuntimeGameConfig.Server);
         }
 

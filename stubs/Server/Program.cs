@@ -29,6 +29,8 @@ namespace GameServerStub
         private static void Serve(HttpListenerContext context, string root)
         {
             var relative = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
+            // the test API (debug builds) serves the same data
+            if (relative.StartsWith("db_test/")) relative = "db/" + relative.Substring(8);
             var path = Path.GetFullPath(Path.Combine(root, relative));
             if (!path.StartsWith(root) || !File.Exists(path))
             {

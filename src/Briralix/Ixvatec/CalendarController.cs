@@ -80,6 +80,30 @@ namespace Briralix.Ixvatec
             Show();
         }
 
+        private void Start()
+        {
+            EvClicked += OpenDailyImage;
+            SetData(_runtimeGameConfig.DailyImages.Values.ToList());
+        }
+
+        // The owner of the calendar's days: a day opens its daily picture (a locked one after the paid banner).
+        private void OpenDailyImage(DateTime date)
+        {
+            var image = images.First(i => i.DailyDate == date);
+            if (_runtimeGameConfig.IsPremium(image) && !IAPManager.Instance.HasSubscription())
+            {
+                UIPaidBannerManager.Instance.OpenBanner(result => { if (result) OpenDailyImage(date); }, GameEnums.BannerPlacements.premium_image);
+                return;
+            }
+
+            AnalyticsManager.LogDailyOpened();
+            RuntimeGameConfig.DailyDate = date;
+            RuntimeGameConfig.ImageColoringMode = _runtimeGameConfig.IsImageInprogress(image.Key)
+                ? GameEnums.ImageColoringMode.Continue
+                : GameEnums.ImageColoringMode.Coloring;
+            SceneLoader.Instance.LoadViewer(image.Key, !IAPManager.Instance.HasSubscription(), "daily");
+        }
+
         public void SetData(List<ImageModel> images)
         {
             if (images.Count == 0)

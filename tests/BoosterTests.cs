@@ -1,0 +1,104 @@
+using System.IO;
+using System.Linq;
+using Briralix.Ixvatec;
+using Example;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Tests
+{
+    public class BoosterTests : TestGame
+    {
+        // Boots, lets the remote configs take the given values, opens the cat picture.
+        private GameStart OpenCat(params (GameEnums.RemoteConfigs key, string value)[] remoteConfigs)
+        {
+            StartServer();
+            var game = Boot();
+            foreach (var config in remoteConfigs)
+            {
+                Resolve<GameConfig>().SetRemoteConfigValue(config.key, config.value);
+            }
+
+            game.Click("img_cat/_button");
+            RunUntil(() => Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Engine.Run(1f);
+            return game;
+        }
+
+        private static Briralix.Ixvatec.LayerImageItem[] Regions(string symbol)
+        {
+            return Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null && i.Symbol.Key == symbol).OrderBy(i => i.name).ToArray();
+        }
+
+        private static void TapRegion(GameStart game, Briralix.Ixvatec.LayerImageItem region)
+        {
+            var point = Camera.main.WorldToScreenPoint(region.transform.position);
+            game.Tap(new Vector2(point.x, point.y));
+            Engine.Run(1f);
+        }
+
+        private static uint Count(GameEnums.SymbolItems item)
+        {
+            RuntimeGameConfig.Instance.Boosters.TryGetValue(item, out var count);
+            return count;
+        }
+
+        [Fact]
+        public void EmptyBoostersAreRefilledByAnAdAndTheWandFillsASymbolAndAllInThePicture()
+        {
+            var game = OpenCat((GameEnums.RemoteConfigs.magic_all_in, "0.1"));
+            Assert.Equal(0u, Count(GameEnums.SymbolItems.MagicWand));
+            game.Click("MagicWand");
+            Assert.True(game.Click("UIBusterAddMenu/RewardButton"));
+            Assert.Contains("[AndroidModel] show video ad", Stubs.StubLog.Lines);
+            Assert.Equal(3u, Count(GameEnums.SymbolItems.MagicWand));
+            game.Click("UIBusterAddMenu/CloseButton");
+
+            TapRegion(game, Regions("2")[0]);
+            Assert.All(Regions("2"), r => Assert.True(r.IsComplete, r.name));
+            Assert.DoesNotContain(Regions("1"), r => r.IsComplete);
+            Assert.Equal(2u, Count(GameEnums.SymbolItems.MagicWand));
+
+            game.Click("AllIn");
+            game.Click("UIBusterAddMenu/RewardButton");
+            Assert.True(game.Click("UIAllInDialog/ConfirmButton"));
+            Engine.Run(2f);
+            Assert.All(Regions("1").Concat(Regions("3")), r => Assert.True(r.IsComplete, r.name));
+            var allIn = Count(GameEnums.SymbolItems.AllIn);
+            Assert.True(File.Exists(SavePath("MagicItems.save")));
+
+            // the counts are saved: a new start reads them back
+            Restart(game);
+            Boot();
+            Assert.Equal(2u, Count(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(allIn, Count(GameEnums.SymbolItems.AllIn));
+        }
+
+        // booster_counts ("item-count" pairs, the first pair of an item counts) sets how many one rewarded ad gives.
+        [Theory]
+        [InlineData("1-3,2-1", 3u)]
+        [InlineData("2-4,1-5,1-9", 5u)]
+        [InlineData("2-4", 1u)]
+        public void OneRewardedAdGivesTheConfiguredCount(string boosterCounts, uint expected)
+        {
+            var game = OpenCat((GameEnums.RemoteConfigs.booster_counts, boosterCounts));
+            game.Click("MagicWand");
+            game.Click("UIBusterAddMenu/RewardButton");
+            Assert.Equal(expected, Count(GameEnums.SymbolItems.MagicWand));
+        }
+
+        [Fact]
+        public void WithASubscriptionAnEmptyWandIsUsedWithoutAnAdAndKeepsItsCount()
+        {
+            FakeStore.MarkOwned("premium_subscription_week");
+            var game = OpenCat();
+            game.Click("MagicWand");
+            Assert.Null(GameStart.FindByPath("UIBusterAddMenu/RewardButton"));
+
+            TapRegion(game, Regions("3")[0]);
+            Assert.All(Regions("3"), r => Assert.True(r.IsComplete, r.name));
+            Assert.Equal(0u, Count(GameEnums.SymbolItems.MagicWand));
+        }
+    }
+}
