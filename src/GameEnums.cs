@@ -137,7 +137,13 @@ public static class GameEnums
         hashtag_url = 57,
         privacy_and_terms_policy_url = 58,
         VIBRO_LITE = 59,
-        VIBRO_HEAVY = 60
+        VIBRO_HEAVY = 60,
+        // a paid item the banners show in place of the named one (GameConfig.ModifyPaidItem)
+        premium_subscription_3d = 61,
+        premium_subscription_7_notrial = 62,
+        premium_subscription_week = 63,
+        premium_subscription_week_notrial = 64,
+        premium_subscription_month_1 = 65
     }
 
     /// <summary>

@@ -37,6 +37,7 @@ namespace Briralix.Ixvatec
             {
                 _signalBus.Fire(new OnDeleteImageSignal(_imageId));
                 _signalBus.Fire(new ProgressImageUpdateSignal(_imageId));
+                _signalBus.Fire(new ScreenshotImageUpdateSignal(_imageId));
             }
         }
     }

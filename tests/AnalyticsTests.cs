@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using Briralix.Ixvatec;
+using Example;
+using Stubs;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class AnalyticsTests : TestGame
+    {
+        private static int Count(string prefix) => StubLog.Lines.Count(l => l.StartsWith(prefix));
+
+        [Fact]
+        public void ColouringAPictureReportsItsEventsToFirebaseAndFacebook()
+        {
+            StartServer();
+            var game = Boot();
+            RunUntil(() => GameStart.FindByPath("img_cat/_button") != null);
+            StubLog.Clear();
+            game.Click("img_cat/_button");
+            RunUntil(() => UnityEngine.Object.FindObjectsOfType<LayerImageItem>().Any(i => i.Symbol != null));
+            Engine.Run(2f);
+            var regions = UnityEngine.Object.FindObjectsOfType<LayerImageItem>().Where(i => i.Symbol != null).ToList();
+            foreach (var symbol in regions.GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
+            {
+                game.Click("Symbol " + symbol.Key);
+                foreach (var region in symbol)
+                {
+                    var point = Camera.main.WorldToScreenPoint(region.transform.position);
+                    game.Tap(new Vector2(point.x, point.y));
+                    Engine.Run(0.5f);
+                }
+            }
+
+            Engine.Run(5f);
+            foreach (var sdk in new[] { "[Facebook]", "[Firebase]" })
+            {
+                Assert.Contains(sdk + " event coloring_start {image_id=img_cat, source=animals, category_id=animals}", StubLog.Lines);
+                Assert.Equal(1, Count(sdk + " event coloring_complete {image_id=img_cat, time=0, complete_all=True, source=animals"));
+            }
+        }
+
+        // A server-configured event is reported once, when its count is reached within its days from the first start.
+        [Theory]
+        [InlineData(0, 30, true)]
+        [InlineData(2, 1, true)]
+        [InlineData(2, 5, false)]
+        public void ServerEventIsReportedOnceWhenItsCountIsReachedInTime(int days, int daysSinceFirstStart, bool reported)
+        {
+            var data = CopyServerData(Server);
+            File.WriteAllText(Path.Combine(data, "db", "events.json"),
+                "{\"events\":{\"three_rewarded\":{\"event_id\":\"watched_3_rewarded\",\"type\":\"AdRewardSuccess\",\"count\":3,\"days\":" + days + "}}}");
+            StartServer(data);
+            Boot();
+            RuntimeGameConfig.Instance.UserData.FirstStart = DateTime.UtcNow.AddDays(-daysSinceFirstStart).AddHours(-1);
+            StubLog.Clear();
+
+            AnalyticsManager.LogRewardedAdSuccess(GameEnums.RewardType.BoosterBounty);
+            AnalyticsManager.LogRewardedAdSuccess(GameEnums.RewardType.BoosterBounty);
+            Assert.Equal(0, Count("[Firebase] event watched_3_rewarded"));
+            for (var i = 0; i < 3; i++)
+            {
+                AnalyticsManager.LogRewardedAdSuccess(GameEnums.RewardType.BoosterBounty);
+            }
+
+            Assert.Equal(reported ? 1 : 0, Count("[Firebase] event watched_3_rewarded"));
+            Assert.Equal(reported ? 1 : 0, Count("[Facebook] event watched_3_rewarded"));
+            Assert.Equal(5, Count("[Firebase] event reward_success {type=BoosterBounty}"));
+        }
+    }
+}
