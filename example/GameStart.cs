@@ -37,7 +37,7 @@ namespace Example
             {
                 GameEnums.Scenes.Main, new SceneSetup(
                     new[] { typeof(ViewerInstaller), typeof(SharingInstaller), typeof(IAPInstaller), typeof(ImageListInstaller) },
-                    new[] { typeof(CameraManager), typeof(LayerImageItem), typeof(ScreenshotCamera), typeof(UISymbolsPanel), typeof(SetCanvasBounds), typeof(UIViewerMenu), typeof(UIMusicMenu), typeof(UIWinMenu), typeof(UIDeleteImageWindow), typeof(UITutorialMenu), typeof(UIBlackoutImage), typeof(UICamera) })
+                    new[] { typeof(CameraManager), typeof(Briralix.Ixvatec.LayerImageItem), typeof(ScreenshotCamera), typeof(UISymbolsPanel), typeof(SetCanvasBounds), typeof(UIViewerMenu), typeof(UIMusicMenu), typeof(UIWinMenu), typeof(UIDeleteImageWindow), typeof(UITutorialMenu), typeof(UIBlackoutImage), typeof(UICamera) })
             }
         };
 
@@ -95,7 +95,14 @@ namespace Example
                 case "quit":
                     return false;
                 case "wait":
-                    Engine.Run(float.Parse(parts[1], CultureInfo.InvariantCulture));
+                    // simulated time; each frame also gives background work (downloads, encoding) a little real time
+                    var frames = (int)(float.Parse(parts[1], CultureInfo.InvariantCulture) / Engine.FrameTime);
+                    for (var i = 0; i < frames && !Engine.QuitRequested; i++)
+                    {
+                        Engine.Step();
+                        System.Threading.Thread.Sleep(5);
+                    }
+
                     break;
                 case "tap":
                     var xy = parts[1].Split(' ');

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Briralix;
 using Briralix.Ixvatec;
 using Example;

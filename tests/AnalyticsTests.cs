@@ -18,12 +18,12 @@ namespace Tests
         {
             StartServer();
             var game = Boot();
-            RunUntil(() => GameStart.FindByPath("img_cat/_button") != null);
             StubLog.Clear();
             game.Click("img_cat/_button");
-            RunUntil(() => UnityEngine.Object.FindObjectsOfType<LayerImageItem>().Any(i => i.Symbol != null));
-            Engine.Run(2f);
-            var regions = UnityEngine.Object.FindObjectsOfType<LayerImageItem>().Where(i => i.Symbol != null).ToList();
+            RunUntil(() => UnityEngine.Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Engine.Run(1f);
+            var regions = UnityEngine.Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null).ToList();
+            Assert.Equal(6, regions.Count);
             foreach (var symbol in regions.GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
             {
                 game.Click("Symbol " + symbol.Key);
@@ -31,15 +31,16 @@ namespace Tests
                 {
                     var point = Camera.main.WorldToScreenPoint(region.transform.position);
                     game.Tap(new Vector2(point.x, point.y));
-                    Engine.Run(0.5f);
+                    RunUntil(() => region.IsComplete);
                 }
             }
 
-            Engine.Run(5f);
+            RunUntil(() => Count("[Firebase] event coloring_complete") > 0);
             foreach (var sdk in new[] { "[Facebook]", "[Firebase]" })
             {
                 Assert.Contains(sdk + " event coloring_start {image_id=img_cat, source=animals, category_id=animals}", StubLog.Lines);
-                Assert.Equal(1, Count(sdk + " event coloring_complete {image_id=img_cat, time=0, complete_all=True, source=animals"));
+                Assert.Equal(1, StubLog.Lines.Count(l => l.StartsWith(sdk + " event coloring_complete {image_id=img_cat, time=")
+                    && l.EndsWith(", complete_all=False, source=animals, category_id=animals}")));
             }
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Briralix.Ixvatec;
 using Example;
 using UnityEngine;
@@ -25,6 +26,12 @@ namespace Tests
         {
             Engine.Reset();
             ProjectContext.Reset();
+            // AdsManager keeps in statics that it set up the ads SDK; each test's game starts as a new process would
+            foreach (var field in new[] { "_isInitialize", "_isInitialized" })
+            {
+                typeof(Briralix.AdsManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            }
+
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
             Server = "http://127.0.0.1:" + FreePort();
@@ -138,6 +145,8 @@ namespace Tests
             ProjectContext.Reset();
             RuntimeGameConfig.IsInitialized = false;
             RuntimeGameConfig.Server = null;
+            RuntimeGameConfig.CategoryItemKey = null;
+            RuntimeGameConfig.ViewMode = default;
             try
             {
                 Directory.Delete(DataPath, true);

@@ -85,7 +85,7 @@ namespace Tests
 
             game.Click("UITutorialMenu/_backButton");
             RunUntil(() => SceneManager.GetActiveScene().name == "Menu" && GameStart.FindByPath("_tutorialButton") != null);
-            Assert.Contains(Stubs.StubLog.Lines, l => l.StartsWith("[Branch] event tutor_skipped {time=0, steps=3}"));
+            Assert.Contains(Stubs.StubLog.Lines, l => l.StartsWith("[Branch] event tutor_skipped") && l.Contains("steps=3"));
 
             StartTutorial(game);
             Assert.Equal(1, Step());

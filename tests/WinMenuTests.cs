@@ -1,36 +1,37 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Briralix.Ixvatec;
 using Example;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
+using Zenject;
 using Object = UnityEngine.Object;
+using Region = Briralix.Ixvatec.LayerImageItem;
 
 namespace Tests
 {
+    // The win screen of a picture just completed: replay, share, watermark, next picture, back to the library.
     public class WinMenuTests : TestGame
     {
-        // Screenshots are encoded on worker threads: frames also take some real time.
-        private static void Await(Func<bool> condition)
+        private GameStart CompleteCat(bool subscribed = false)
         {
-            for (var i = 0; i < 3000 && !condition(); i++)
-            {
-                Engine.Step();
-                Thread.Sleep(1);
-            }
-        }
-
-        private GameStart CompleteCat()
-        {
+            if (subscribed) FakeStore.MarkOwned("premium_subscription_week");
             StartServer();
             var game = Boot();
             game.Click("img_cat/_button");
-            Await(() => Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Complete(game, "img_cat");
+            return game;
+        }
+
+        // Waits for the viewer of the picture, colours every region, waits for the win screen's screenshots and replay.
+        private void Complete(GameStart game, string key)
+        {
+            RunUntil(() => RuntimeGameConfig.ImageItemKey == key && Object.FindObjectsOfType<UISymbolItem>().Length > 0);
             Engine.Run(1f);
-            var regions = Object.FindObjectsOfType<LayerImageItem>().Where(i => i.Symbol != null).OrderBy(i => i.name).ToArray();
+            var regions = Object.FindObjectsOfType<Region>().Where(i => i.Symbol != null).OrderBy(i => i.name).ToArray();
             foreach (var symbol in regions.GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
             {
                 game.Click("Symbol " + symbol.Key);
@@ -39,13 +40,42 @@ namespace Tests
                     var point = Camera.main.WorldToScreenPoint(region.transform.position);
                     game.Tap(new Vector2(point.x, point.y));
                     Engine.Run(0.5f);
-                    Await(() => region.IsComplete);
+                    RunUntil(() => region.IsComplete);
                 }
             }
 
-            Await(() => File.Exists(Path.Combine(DataPath, "user_screenshots", "img_cat_s.png")));
-            Engine.Run(5f);
-            return game;
+            RunUntil(() => File.Exists(Path.Combine(DataPath, "user_screenshots", key + "_s.png"))
+                && Stubs.StubLog.Lines.Any(l => l.StartsWith("[VideoRecorder] stop")));
+            Engine.Run(1f);
+            Assert.True(RuntimeGameConfig.Instance.IsImageCompleted(key));
+        }
+
+        private static SignalBus SceneSignals() => Object.FindObjectOfType<SceneContext>().Container.Resolve<SignalBus>();
+
+        [Fact]
+        public void ReplayRunsToItsEndAndLeavesThePictureComplete()
+        {
+            var game = CompleteCat();
+            int played = 0, finished = 0;
+            SceneSignals().Subscribe<ColoringReplayPlaySignal>(() => played++);
+            SceneSignals().Subscribe<ColoringReplayFinishSignal>(() => finished++);
+
+            Assert.True(game.Click("UIWinMenu/_replayButton"));
+            RunUntil(() => finished > 0);
+            Assert.Equal((1, 1), (played, finished));
+            Assert.All(Object.FindObjectsOfType<Region>().Where(i => i.Symbol != null), r => Assert.True(r.IsComplete));
+        }
+
+        [Fact]
+        public void ShareSendsThePhotoToTheShareSheet()
+        {
+            var game = CompleteCat();
+            Assert.True(game.Click("UIWinMenu/_nativeShareButton/_button"));
+            RunUntil(() => Stubs.StubLog.Lines.Any(l => l.StartsWith("[Share]")));
+            Assert.Contains(Stubs.StubLog.Lines, l => l.StartsWith("[ActionSheet]") && l.EndsWith("-> Photo"));
+            var jpg = Path.Combine(DataPath, "user_screenshots", "img_cat.jpg");
+            Assert.Contains(Stubs.StubLog.Lines, l => l.StartsWith("[Share] share image/png") && l.Contains(jpg));
+            Assert.True(new FileInfo(jpg).Length > 0);
         }
 
         [Fact]
@@ -55,6 +85,51 @@ namespace Tests
             Assert.True(game.Click("UIWinMenu/_watermark/_button"));
             Engine.Run(1f);
             Assert.Contains(Object.FindObjectsOfType<UIPaidBanner>(), b => b.gameObject.activeInHierarchy);
+        }
+
+        // Back from the win screen or the viewer: the library's item shows the player's screenshot, not the server's 32px one.
+        [Theory]
+        [InlineData("UIWinMenu/_closeButton")]
+        [InlineData("UIViewerMenu/_backButton")]
+        public void BackReturnsToTheLibraryWithTheNewPreview(string button)
+        {
+            var game = CompleteCat();
+            Assert.True(game.Click(button));
+            RunUntil(() => SceneManager.GetActiveScene().name == "Menu" && GameStart.FindByPath("img_cat/Image") != null
+                && GameStart.FindByPath("img_cat/Image").GetComponent<RawImage>().texture?.width == Screen.width);
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+            Assert.Equal(Screen.width, GameStart.FindByPath("img_cat/Image").GetComponent<RawImage>().texture.width);
+        }
+
+        // Next after the cat is the newer owl of its category (update-date order, wrapping); premium: its banner, no viewer.
+        [Fact]
+        public void NextPictureIsThePremiumOwlWhoseBannerOpensWithoutSubscription()
+        {
+            var game = CompleteCat();
+            Assert.True(game.Click("UIWinMenu/_nextButton"));
+            RunUntil(() => Object.FindObjectsOfType<UIPremiumImageBanner>().Any(b => b.gameObject.activeInHierarchy));
+            Assert.Contains(Object.FindObjectsOfType<UIPremiumImageBanner>(), b => b.gameObject.activeInHierarchy);
+            Engine.Run(2f);
+            Assert.Equal("img_cat", RuntimeGameConfig.ImageItemKey);
+        }
+
+        // With a subscription the owl opens in the viewer; after it, the completed cat is skipped and the next category's
+        // newest picture (the rose) follows.
+        [Fact]
+        public void WithSubscriptionNextOpensTheOwlThenSkipsTheCompletedCatToTheFlowers()
+        {
+            var game = CompleteCat(true);
+            var oldMenu = Object.FindObjectOfType<UIWinMenu>();
+            Assert.True(game.Click("UIWinMenu/_nextButton"));
+            RunUntil(() => oldMenu == null);
+            Assert.Equal("Main", SceneManager.GetActiveScene().name);
+            Complete(game, "img_owl");
+
+            oldMenu = Object.FindObjectOfType<UIWinMenu>();
+            Assert.True(game.Click("UIWinMenu/_nextButton"));
+            RunUntil(() => oldMenu == null && Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Assert.Equal("img_rose", RuntimeGameConfig.ImageItemKey);
+            Assert.Equal("flowers", RuntimeGameConfig.CategoryItemKey);
         }
     }
 }
