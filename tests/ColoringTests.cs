@@ -100,5 +100,34 @@ namespace Tests
             Assert.True(RuntimeGameConfig.Instance.IsImageInprogress("img_cat"));
             Assert.True(File.Exists(Path.Combine(DataPath, "progress", "img_cat.save")));
         }
+
+        [Fact]
+        public void LibraryShowsABonusPictureOnceUnlockedAndHidesCompletedOnesWhenTheSettingIsOn()
+        {
+            StartServer();
+            var game = Boot();
+            var config = RuntimeGameConfig.Instance;
+            var list = Object.FindObjectOfType<UIImageList>();
+            RuntimeGameConfig.CategoryItemKey = "flowers";
+            list.ShowCategory();
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "img_rose" }, Listed());
+
+            config.UnlockImage("img_bonus", "test");
+            list.ShowCategory();
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "img_bonus", "img_rose" }, Listed());
+
+            config.ProgressImagesGlobal.Images["img_rose"] = new Briralix.Ixvatec.Management.GameConfig.ProgressImagesGlobalModel.SavedImageModel { Completed = true };
+            config.Settings.HideCompleted = true;
+            Object.FindObjectOfType<Zenject.SceneContext>().Container.Resolve<Zenject.SignalBus>().Fire(new HideCompletedToggleSignal(true));
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "img_bonus" }, Listed());
+        }
+
+        private static string[] Listed()
+        {
+            return Object.FindObjectsOfType<UIImageItem>().Where(i => i.transform.parent.name == "_content").Select(i => i.name).OrderBy(n => n).ToArray();
+        }
     }
 }
