@@ -34,6 +34,7 @@ namespace Tests
         public void BuyingThroughThePaidBannerIsAnsweredUnpaidWithTheErrorBanner()
         {
             var game = BootWithServer();
+            RunUntil(() => GameStart.FindByPath("banner_premium/_button") != null);
             Assert.True(game.Click("banner_premium/_button"));
             Engine.Run(0.5f);
             Assert.Equal("Premium week", Text("UISelectedPaidBanner/Week/NameText"));
