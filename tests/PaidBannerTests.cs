@@ -91,6 +91,7 @@ namespace Tests
         {
             if (owned) FakeStore.MarkOwned("premium_subscription_month_1");
             var game = BootWithServer();
+            RunUntil(() => owned || GameStart.FindByPath("banner_premium/_button") != null);
             Assert.Equal(owned, IAPManager.Instance.HasSubscription());
             Assert.Equal(!owned, IAPManager.Instance.NonSubscriptions());
             Assert.Equal(!owned, GameStart.FindByPath("banner_premium/_button") != null);

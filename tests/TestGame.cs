@@ -102,6 +102,14 @@ namespace Tests
             }
 
             RunUntil(() => SceneManager.GetActiveScene().name == "Menu");
+            if (_server != null)
+            {
+                // the library's previews come from the server
+                RunUntil(() => UnityEngine.Object.FindObjectsOfType<Briralix.Ixvatec.UIImageItem>()
+                    .Where(i => i.transform.parent.name == "_content")
+                    .All(i => i.GetComponentInChildren<UnityEngine.UI.RawImage>().texture != null));
+            }
+
             Engine.Run(1f);
             return game;
         }
