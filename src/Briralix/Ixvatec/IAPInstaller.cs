@@ -32,6 +32,13 @@ namespace Briralix.Ixvatec
             Container.DeclareSignal<OnBuySubscriptionErrorSignal>().OptionalSubscriber();
             Container.DeclareSignal<OnBuySubscriptionCancelSignal>().OptionalSubscriber();
             Container.DeclareSignal<IAPInitializeSignal>().OptionalSubscriber();
+
+            Container.DeclareSignal<AdsBannerViewSignal>().OptionalSubscriber();
+            Container.DeclareSignal<OnInterstitialClosedSignal>().OptionalSubscriber();
+            Container.DeclareSignal<OnRewardedVideoLoadedSignal>().OptionalSubscriber();
+            Container.DeclareSignal<OnRewardedVideoShowSignal>().OptionalSubscriber();
+            Container.BindInterfacesAndSelfTo<AdsManager>().FromComponentInNewPrefabResource(AdsManager.PrefabName).AsSingle().NonLazy();
+            Container.BindInterfacesAndSelfTo<UIPaidBannerManager>().FromComponentInNewPrefabResource(UIPaidBannerManager.PrefabName).AsSingle().NonLazy();
         }
     }
 }

@@ -15,6 +15,7 @@ namespace Briralix.Ixvatec
             Container.DeclareSignal<OnSharingZoomoutSignal>().OptionalSubscriber();
             Container.DeclareSignal<ShowSharingMenuWithImageSignal>().OptionalSubscriber();
             Container.DeclareSignal<ShowWinMenuWithImageSignal>().OptionalSubscriber();
+            Container.BindInterfacesAndSelfTo<SceneLoader>().AsSingle();
 
             Container.DeclareSignal<InitializeAssetImageSignal>().OptionalSubscriber();
             Container.DeclareSignal<PlayViewerTweenSignal>().OptionalSubscriber();
