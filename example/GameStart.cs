@@ -43,22 +43,21 @@ namespace Example
 
         public GameConfig GameConfig { get; private set; }
 
-        public DiContainer ProjectContainer => ProjectContext.Instance.Container;
-
         public static GameStart Boot(Action<GameConfig> configure = null)
         {
             var start = new GameStart();
             start.GameConfig = Resources.Load<GameConfig>("GameConfig");
             if (configure != null) configure(start.GameConfig);
             ProjectContext.Create(container => container.BindInstance(start.GameConfig), ProjectInstallers);
-            foreach (var scene in start.GameConfig.Scenes.OrderBy(s => s.Key))
+            var scenes = start.GameConfig.Scenes.OrderBy(s => s.Key).ToList();
+            foreach (var scene in scenes)
             {
                 var setup = Scenes[scene.Key];
                 var sceneName = scene.Value;
                 SceneManager.RegisterScene(sceneName, () => BuildScene(sceneName, setup));
             }
 
-            SceneManager.LoadScene(start.GameConfig.Scenes.OrderBy(s => s.Key).First().Value);
+            SceneManager.LoadScene(scenes[0].Value);
             Engine.Step();
             return start;
         }
@@ -109,11 +108,11 @@ namespace Example
                     Tap(new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
                     break;
                 case "tree":
-                    foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                    foreach (var item in UnityEngine.Object.FindObjectsOfType<Transform>())
                     {
-                        var n = t.name; var q = t.parent; while (q != null) { n = q.name + "/" + n; q = q.parent; }
-                        Console.WriteLine("  " + n + (t.gameObject.activeInHierarchy ? "" : " (inactive)"));
+                        Console.WriteLine("  " + PathOf(item));
                     }
+
                     break;
                 case "click":
                     Click(parts[1]);
@@ -149,6 +148,11 @@ namespace Example
             button.onClick.Invoke();
             Engine.Step();
             return true;
+        }
+
+        private static string PathOf(Transform item)
+        {
+            return item.parent == null ? item.name : PathOf(item.parent) + "/" + item.name;
         }
 
         // A path of GameObject names, e.g. "UIGdprWindow/_acceptButton": the last names of an object's path from its root
