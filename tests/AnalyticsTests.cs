@@ -19,21 +19,9 @@ namespace Tests
             StartServer();
             var game = Boot();
             StubLog.Clear();
-            game.Click("img_cat/_button");
-            RunUntil(() => UnityEngine.Object.FindObjectsOfType<UISymbolItem>().Length > 0);
-            Engine.Run(1f);
-            var regions = UnityEngine.Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null).ToList();
-            Assert.Equal(6, regions.Count);
-            foreach (var symbol in regions.GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
-            {
-                game.Click("Symbol " + symbol.Key);
-                foreach (var region in symbol)
-                {
-                    var point = Camera.main.WorldToScreenPoint(region.transform.position);
-                    game.Tap(new Vector2(point.x, point.y));
-                    RunUntil(() => region.IsComplete);
-                }
-            }
+            OpenPicture(game, "img_cat");
+            Assert.Equal(6, Regions().Length);
+            ColourPicture(game);
 
             RunUntil(() => Count("[Firebase] event coloring_complete") > 0);
             foreach (var sdk in new[] { "[Facebook]", "[Firebase]" })

@@ -20,22 +20,13 @@ namespace Tests
                 Resolve<GameConfig>().SetRemoteConfigValue(config.key, config.value);
             }
 
-            game.Click("img_cat/_button");
-            RunUntil(() => Object.FindObjectsOfType<UISymbolItem>().Length > 0);
-            Engine.Run(1f);
+            OpenPicture(game, "img_cat");
             return game;
         }
 
         private static Briralix.Ixvatec.LayerImageItem[] Regions(string symbol)
         {
-            return Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null && i.Symbol.Key == symbol).OrderBy(i => i.name).ToArray();
-        }
-
-        private static void TapRegion(GameStart game, Briralix.Ixvatec.LayerImageItem region)
-        {
-            var point = Camera.main.WorldToScreenPoint(region.transform.position);
-            game.Tap(new Vector2(point.x, point.y));
-            Engine.Run(1f);
+            return Regions().Where(i => i.Symbol.Key == symbol).ToArray();
         }
 
         private static uint Count(GameEnums.SymbolItems item)
@@ -55,7 +46,7 @@ namespace Tests
             Assert.Equal(3u, Count(GameEnums.SymbolItems.MagicWand));
             game.Click("UIBusterAddMenu/CloseButton");
 
-            TapRegion(game, Regions("2")[0]);
+            TapRegion(game, Regions("2")[0], 1f);
             Assert.All(Regions("2"), r => Assert.True(r.IsComplete, r.name));
             Assert.DoesNotContain(Regions("1"), r => r.IsComplete);
             Assert.Equal(2u, Count(GameEnums.SymbolItems.MagicWand));
@@ -96,7 +87,7 @@ namespace Tests
             game.Click("MagicWand");
             Assert.Null(GameStart.FindByPath("UIBusterAddMenu/RewardButton"));
 
-            TapRegion(game, Regions("3")[0]);
+            TapRegion(game, Regions("3")[0], 1f);
             Assert.All(Regions("3"), r => Assert.True(r.IsComplete, r.name));
             Assert.Equal(0u, Count(GameEnums.SymbolItems.MagicWand));
         }

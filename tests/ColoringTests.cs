@@ -14,22 +14,8 @@ namespace Tests
         {
             StartServer();
             var game = Boot();
-            game.Click(key + "/_button");
-            RunUntil(() => Object.FindObjectsOfType<UISymbolItem>().Length > 0);
-            Engine.Run(1f);
+            OpenPicture(game, key);
             return game;
-        }
-
-        private static Briralix.Ixvatec.LayerImageItem[] Regions()
-        {
-            return Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null).OrderBy(i => i.name).ToArray();
-        }
-
-        private static void TapRegion(GameStart game, Briralix.Ixvatec.LayerImageItem region)
-        {
-            var point = Camera.main.WorldToScreenPoint(region.transform.position);
-            game.Tap(new Vector2(point.x, point.y));
-            Engine.Run(0.5f);
         }
 
         // A saved screenshot is the signature, then a PNG.
@@ -64,16 +50,8 @@ namespace Tests
         public void ColouringEveryRegionCompletesThePictureAndSavesItsScreenshots()
         {
             var game = OpenPicture("img_cat");
-            foreach (var symbol in Regions().GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
-            {
-                game.Click("Symbol " + symbol.Key);
-                foreach (var region in symbol)
-                {
-                    TapRegion(game, region);
-                    RunUntil(() => region.IsComplete);
-                    Assert.True(region.IsComplete, region.name);
-                }
-            }
+            ColourPicture(game);
+            Assert.All(Regions(), region => Assert.True(region.IsComplete, region.name));
 
             var screenshots = Path.Combine(DataPath, "user_screenshots");
             RunUntil(() => File.Exists(Path.Combine(screenshots, "img_cat.png")) && File.Exists(Path.Combine(screenshots, "img_cat_s.png")));

@@ -12,26 +12,11 @@ namespace Tests
     // A picture in progress or finished, opened again from the library: continue, restart or delete it.
     public class ContinueDeleteTests : TestGame
     {
-        private static Briralix.Ixvatec.LayerImageItem[] Regions()
-        {
-            return Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null).OrderBy(i => i.name).ToArray();
-        }
-
-        private static void ColourRegion(GameStart game, Briralix.Ixvatec.LayerImageItem region)
-        {
-            var point = Camera.main.WorldToScreenPoint(region.transform.position);
-            game.Tap(new Vector2(point.x, point.y));
-            Engine.Run(0.5f);
-            RunUntil(() => region.IsComplete);
-        }
-
         private GameStart OpenCat()
         {
             StartServer();
             var game = Boot();
-            game.Click("img_cat/_button");
-            RunUntil(() => Object.FindObjectsOfType<UISymbolItem>().Length > 0);
-            Engine.Run(1f);
+            OpenPicture(game, "img_cat");
             return game;
         }
 
@@ -52,7 +37,8 @@ namespace Tests
             game.Click("Symbol 1");
             var region = Regions().First(r => r.Symbol.Key == "1");
             var name = region.name;
-            ColourRegion(game, region);
+            TapRegion(game, region);
+            RunUntil(() => region.IsComplete);
             RunUntil(() => File.Exists(Path.Combine(DataPath, "progress", "img_cat.save")));
             BackToLibraryAndSelectCat(game, "UIViewerMenu/_backButton");
             return name;
@@ -82,14 +68,7 @@ namespace Tests
         public void RestartOpensAFinishedPictureBlank()
         {
             var game = OpenCat();
-            foreach (var symbol in Regions().GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
-            {
-                game.Click("Symbol " + symbol.Key);
-                foreach (var region in symbol)
-                {
-                    ColourRegion(game, region);
-                }
-            }
+            ColourPicture(game);
 
             RunUntil(() => File.Exists(Path.Combine(DataPath, "user_screenshots", "img_cat_s.png")));
             Engine.Run(5f);

@@ -24,14 +24,7 @@ namespace Tests
 
         protected TestGame()
         {
-            Engine.Reset();
-            ProjectContext.Reset();
-            // AdsManager keeps in statics that it set up the ads SDK; each test's game starts as a new process would
-            foreach (var field in new[] { "_isInitialize", "_isInitialized" })
-            {
-                typeof(Briralix.AdsManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            }
-
+            ResetProcess();
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
             Server = "http://127.0.0.1:" + FreePort();
@@ -131,12 +124,62 @@ namespace Tests
             }
         }
 
+        // Opens a library picture and waits for the viewer's symbols.
+        protected static void OpenPicture(GameStart game, string key)
+        {
+            game.Click(key + "/_button");
+            RunUntil(() => UnityEngine.Object.FindObjectsOfType<Briralix.Ixvatec.UISymbolItem>().Length > 0);
+            Engine.Run(1f);
+        }
+
+        // The regions of the picture in the viewer, by name.
+        protected static Briralix.Ixvatec.LayerImageItem[] Regions()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null).OrderBy(i => i.name).ToArray();
+        }
+
+        // A touch at the region's point on the screen, then the given simulated time.
+        protected static void TapRegion(GameStart game, Briralix.Ixvatec.LayerImageItem region, float settle = 0.5f)
+        {
+            var point = Camera.main.WorldToScreenPoint(region.transform.position);
+            game.Tap(new Vector2(point.x, point.y));
+            Engine.Run(settle);
+        }
+
+        // Colours every region, symbol by symbol, each tap waited until its region fills.
+        protected static void ColourPicture(GameStart game)
+        {
+            foreach (var symbol in Regions().GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
+            {
+                game.Click("Symbol " + symbol.Key);
+                foreach (var region in symbol)
+                {
+                    TapRegion(game, region);
+                    RunUntil(() => region.IsComplete);
+                }
+            }
+        }
+
         protected void Restart(GameStart game)
         {
             game.Quit();
+            ResetProcess();
+        }
+
+        // The engine, the contexts and the game's statics as a new process starts them.
+        private static void ResetProcess()
+        {
+            Engine.Reset();
             ProjectContext.Reset();
             RuntimeGameConfig.IsInitialized = false;
             RuntimeGameConfig.Server = null;
+            RuntimeGameConfig.CategoryItemKey = null;
+            RuntimeGameConfig.ViewMode = default;
+            // AdsManager keeps in statics that it set up the ads SDK
+            foreach (var field in new[] { "_isInitialize", "_isInitialized" })
+            {
+                typeof(Briralix.AdsManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            }
         }
 
         protected static T Resolve<T>()
@@ -149,12 +192,7 @@ namespace Tests
         public virtual void Dispose()
         {
             StopServer();
-            Engine.Reset();
-            ProjectContext.Reset();
-            RuntimeGameConfig.IsInitialized = false;
-            RuntimeGameConfig.Server = null;
-            RuntimeGameConfig.CategoryItemKey = null;
-            RuntimeGameConfig.ViewMode = default;
+            ResetProcess();
             try
             {
                 Directory.Delete(DataPath, true);

@@ -22,13 +22,6 @@ namespace Tests
             return Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Single(i => i.name == name);
         }
 
-        private static void TapRegion(GameStart game, string name)
-        {
-            var point = Camera.main.WorldToScreenPoint(Region(name).transform.position);
-            game.Tap(new Vector2(point.x, point.y));
-            Engine.Run(1f);
-        }
-
         // The last step the tutorial logged (0: none).
         private static int Step()
         {
@@ -47,16 +40,16 @@ namespace Tests
             Assert.Equal(1, Step());
 
             game.Click("Symbol 1");
-            TapRegion(game, "Region 1");
+            TapRegion(game, Region("Region 1"), 1f);
             Assert.Equal(2, Step());
             game.Click("MagicWand");
             Assert.Equal(3, Step());
-            TapRegion(game, "Region 3");
+            TapRegion(game, Region("Region 3"), 1f);
             Assert.Equal(4, Step());
             Assert.True(Region("Region 8").IsComplete);
             game.Click("AllIn");
             Assert.Equal(5, Step());
-            TapRegion(game, "Region 5");
+            TapRegion(game, Region("Region 5"), 1f);
             Assert.Equal(6, Step());
 
             Assert.Contains(Stubs.StubLog.Lines, l => l.StartsWith("[Branch] event tutor_completed"));
@@ -77,9 +70,9 @@ namespace Tests
             Assert.Equal(1, Step());
             Assert.Null(GameStart.FindByPath("UIBusterAddMenu/RewardButton"));
             game.Click("Symbol 1");
-            TapRegion(game, "Region 1");
+            TapRegion(game, Region("Region 1"), 1f);
             game.Click("MagicWand");
-            TapRegion(game, "Region 2");
+            TapRegion(game, Region("Region 2"), 1f);
             Assert.Equal(3, Step());
             Assert.False(Region("Region 2").IsComplete);
 

@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using Object = UnityEngine.Object;
-using Region = Briralix.Ixvatec.LayerImageItem;
 
 namespace Tests
 {
@@ -31,18 +30,7 @@ namespace Tests
         {
             RunUntil(() => RuntimeGameConfig.ImageItemKey == key && Object.FindObjectsOfType<UISymbolItem>().Length > 0);
             Engine.Run(1f);
-            var regions = Object.FindObjectsOfType<Region>().Where(i => i.Symbol != null).OrderBy(i => i.name).ToArray();
-            foreach (var symbol in regions.GroupBy(r => r.Symbol.Key).OrderBy(g => g.Key))
-            {
-                game.Click("Symbol " + symbol.Key);
-                foreach (var region in symbol)
-                {
-                    var point = Camera.main.WorldToScreenPoint(region.transform.position);
-                    game.Tap(new Vector2(point.x, point.y));
-                    Engine.Run(0.5f);
-                    RunUntil(() => region.IsComplete);
-                }
-            }
+            ColourPicture(game);
 
             RunUntil(() => File.Exists(Path.Combine(DataPath, "user_screenshots", key + "_s.png"))
                 && Stubs.StubLog.Lines.Any(l => l.StartsWith("[VideoRecorder] stop")));
@@ -63,7 +51,7 @@ namespace Tests
             Assert.True(game.Click("UIWinMenu/_replayButton"));
             RunUntil(() => finished > 0);
             Assert.Equal((1, 1), (played, finished));
-            Assert.All(Object.FindObjectsOfType<Region>().Where(i => i.Symbol != null), r => Assert.True(r.IsComplete));
+            Assert.All(Regions(), r => Assert.True(r.IsComplete));
         }
 
         [Fact]
