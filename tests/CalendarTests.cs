@@ -29,7 +29,9 @@ namespace Tests
 
             File.WriteAllText(path, new JObject(new JProperty("images", images)).ToString());
             StartServer(data);
-            return Boot();
+            var game = Boot();
+            game.Click("UIMainTabBar/_dailyButton");
+            return game;
         }
 
         // The calendar cell of a day of the month shown.

@@ -24,7 +24,7 @@ namespace Tests
         {
             Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "Russian");
             StartServer();
-            Boot();
+            Boot().Click("UIMainTabBar/_settingsButton");
 
             Assert.Equal("НАСТРОЙКИ", TextAt("UISettingsMenu/Title").text);
             Assert.Equal("Звуки", TextAt("_soundsToggler/Label").text);
@@ -76,6 +76,7 @@ namespace Tests
         {
             StartServer();
             var game = Boot();
+            game.Click("UIMainTabBar/_settingsButton");
             var title = GameStart.FindByPath("UISettingsMenu/Title");
             var rect = (RectTransform)title.transform;
             rect.anchoredPosition = new Vector2(30, 5);

@@ -20,6 +20,7 @@ namespace Tests
         {
             StartServer();
             var game = Boot();
+            game.Click("UIMainTabBar/_settingsButton");
 
             game.Click("_soundsToggler/_button");
             StubLog.Clear();
@@ -31,19 +32,23 @@ namespace Tests
             Assert.Contains("[Application] OpenURL https://example.org/privacy", StubLog.Lines);
         }
 
-        // The page saves when it is left (what the menu's tab bar does); the next start reads the settings back.
+        // The tab bar opens the settings page; leaving it for the library saves; the next start reads the settings back.
         [Fact]
         public void SettingsSavedOnLeavingThePageAreReadBackAtTheNextStart()
         {
             StartServer();
             var game = Boot();
+            Assert.Null(GameStart.FindByPath("_oneHandToggler"));
+            game.Click("UIMainTabBar/_settingsButton");
+            Assert.Contains(StubLog.Lines, l => l.Contains("event settings_shown"));
             game.Click("_oneHandToggler/_button");
             game.Click("_musicsToggler/_button");
-            UnityEngine.Object.FindObjectOfType<UISettingsMenu>().Deactivate();
+            game.Click("UIMainTabBar/_libraryButton");
+            Assert.Null(GameStart.FindByPath("_oneHandToggler"));
             RunUntil(() => File.Exists(SavePath("Settings.save")));
 
             Restart(game);
-            Boot();
+            Boot().Click("UIMainTabBar/_settingsButton");
 
             var settings = RuntimeGameConfig.Instance.Settings;
             Assert.True(settings.OneHandControl);
@@ -60,6 +65,7 @@ namespace Tests
         {
             StartServer();
             var game = Boot();
+            game.Click("UIMainTabBar/_settingsButton");
             var bus = UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<SignalBus>();
             var fired = new List<object>();
             bus.Subscribe<HideCompletedToggleSignal>(s => fired.Add(s));
@@ -82,6 +88,7 @@ namespace Tests
         {
             StartServer();
             var game = Boot();
+            game.Click("UIMainTabBar/_settingsButton");
             StubLog.Clear();
 
             game.Click(button);
@@ -97,6 +104,7 @@ namespace Tests
         {
             StartServer();
             var game = Boot();
+            game.Click("UIMainTabBar/_settingsButton");
             for (var i = 0; i < 10; i++)
             {
                 if (i == 5) Engine.Run(pauseAfterFiveTaps);

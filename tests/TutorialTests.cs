@@ -12,6 +12,7 @@ namespace Tests
         // From the menu, the settings' tutorial button opens the tutorial picture.
         private static void StartTutorial(GameStart game)
         {
+            game.Click("UIMainTabBar/_settingsButton");
             Assert.True(game.Click("_tutorialButton"));
             RunUntil(() => Object.FindObjectsOfType<UISymbolItem>().Length > 0);
             Engine.Run(1f);
