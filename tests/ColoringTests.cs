@@ -79,26 +79,47 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(DataPath, "progress", "img_cat.save")));
         }
 
+        // A category button lists its pictures (tapping the one shown changes nothing); a picture opens with its category.
+        [Fact]
+        public void CategoryButtonListsItsPicturesAndOpensOneWithItsCategory()
+        {
+            StartServer();
+            var game = Boot();
+            game.Click("Categories/flowers");
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "img_rose" }, Listed());
+            game.Click("Categories/animals");
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "img_cat", "img_owl" }, Listed());
+            Stubs.StubLog.Clear();
+            game.Click("Categories/animals");
+            Assert.DoesNotContain(Stubs.StubLog.Lines, l => l.Contains("category_opened"));
+
+            game.Click("Categories/flowers");
+            RunUntil(() => GameStart.FindByPath("img_rose").GetComponentInChildren<UnityEngine.UI.RawImage>().texture != null);
+            OpenPicture(game, "img_rose");
+            Assert.Contains("[Firebase] event coloring_start {image_id=img_rose, source=flowers, category_id=flowers}", Stubs.StubLog.Lines);
+        }
+
         [Fact]
         public void LibraryShowsABonusPictureOnceUnlockedAndHidesCompletedOnesWhenTheSettingIsOn()
         {
             StartServer();
             var game = Boot();
             var config = RuntimeGameConfig.Instance;
-            var list = Object.FindObjectOfType<UIImageList>();
-            RuntimeGameConfig.CategoryItemKey = "flowers";
-            list.ShowCategory();
+            var bus = Object.FindObjectOfType<Zenject.SceneContext>().Container.Resolve<Zenject.SignalBus>();
+            game.Click("Categories/flowers");
             Engine.Run(0.5f);
             Assert.Equal(new[] { "img_rose" }, Listed());
 
             config.UnlockImage("img_bonus", "test");
-            list.ShowCategory();
+            bus.Fire(new CheckUnlockedImageSignal());
             Engine.Run(0.5f);
             Assert.Equal(new[] { "img_bonus", "img_rose" }, Listed());
 
             config.ProgressImagesGlobal.Images["img_rose"] = new Briralix.Ixvatec.Management.GameConfig.ProgressImagesGlobalModel.SavedImageModel { Completed = true };
             config.Settings.HideCompleted = true;
-            Object.FindObjectOfType<Zenject.SceneContext>().Container.Resolve<Zenject.SignalBus>().Fire(new HideCompletedToggleSignal(true));
+            bus.Fire(new HideCompletedToggleSignal(true));
             Engine.Run(0.5f);
             Assert.Equal(new[] { "img_bonus" }, Listed());
         }

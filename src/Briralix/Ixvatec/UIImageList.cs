@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using Briralix.Localization;
+using UnityEngine;
+using UnityEngine.UI;
 using Zenject;
 
 namespace Briralix.Ixvatec
@@ -7,17 +10,55 @@ namespace Briralix.Ixvatec
     // The library page's list: the pictures of the chosen category (RuntimeGameConfig.CategoryItemKey).
     public class UIImageList : UIImageLoadingList<UIImageItem, ImageModel>
     {
+        [SerializeField] private Button _baseCategoryButton;
+
         [Inject] private readonly RuntimeGameConfig _runtimeGameConfig;
 
         protected virtual void Start()
         {
             _signalBus.Subscribe<HideCompletedToggleSignal>(OnHideCompletedToggle);
+            _signalBus.Subscribe<CheckUnlockedImageSignal>(ShowCategory);
+            CreateCategoryButtons();
             ShowCategory();
         }
 
         protected virtual void OnDestroy()
         {
             _signalBus.TryUnsubscribe<HideCompletedToggleSignal>(OnHideCompletedToggle);
+            _signalBus.TryUnsubscribe<CheckUnlockedImageSignal>(ShowCategory);
+        }
+
+        // One button per category, in their order, made from the template button.
+        private void CreateCategoryButtons()
+        {
+            foreach (var category in _runtimeGameConfig.Categories.Categories)
+            {
+                var button = Instantiate(_baseCategoryButton, _baseCategoryButton.transform.parent);
+                button.name = category.Key;
+                string title;
+                if (!category.Value.Title.TryGetValue(ILocalizationWrapper.GetLocalizationKey(), out title))
+                {
+                    category.Value.Title.TryGetValue(ILocalizationWrapper.GetDefaultLocalizationKey(), out title);
+                }
+
+                button.GetComponentInChildren<Text>().text = title;
+                button.onClick.AddListener(() => OnCategoryClick(category.Key));
+            }
+
+            _baseCategoryButton.gameObject.SetActive(false);
+        }
+
+        private void OnCategoryClick(string key)
+        {
+            AnalyticsManager.LogCategoryTapped(key);
+            if (key == RuntimeGameConfig.CategoryItemKey)
+            {
+                return;
+            }
+
+            RuntimeGameConfig.CategoryItemKey = key;
+            ShowCategory();
+            AnalyticsManager.LogShowCategory(key);
         }
 
         public void ShowCategory()
