@@ -32,6 +32,24 @@ namespace Tests
             }
         }
 
+        // Two starts of a new player: no save is reported lost; day-one time is 0 at once, 1 a minute later, not 0 again.
+        [Fact]
+        public void DayOneSessionTimeCountsMinutesAcrossStartsAndNoSaveIsReportedLost()
+        {
+            StartServer();
+            var game = Boot();
+            Engine.Run(60f);
+            Assert.Equal(1, Count("[Firebase] event day_one_session_time {minute=0}"));
+            Assert.Equal(1, Count("[Firebase] event day_one_session_time {minute=1}"));
+            Assert.Equal(0, Count("[Firebase] event lost_streaming_assets"));
+
+            Restart(game);
+            StubLog.Clear();
+            Boot();
+            Assert.Equal(0, Count("[Firebase] event day_one_session_time {minute=0}"));
+            Assert.Equal(0, Count("[Firebase] event lost_streaming_assets"));
+        }
+
         // A server-configured event is reported once, when its count is reached within its days from the first start.
         [Theory]
         [InlineData(0, 30, true)]

@@ -42,6 +42,12 @@ namespace Zenject
             _binding = binding;
         }
 
+        public FromBinder To<TConcrete>()
+        {
+            _binding.Concrete = typeof(TConcrete);
+            return this;
+        }
+
         public FromBinder FromNew()
         {
             _binding.Kind = ProviderKind.New;

@@ -1,3 +1,4 @@
+using System;
 using EnumsNET;
 using Briralix.Extensions;
 using Zenject;
@@ -10,7 +11,8 @@ namespace Briralix.Ixvatec
         {
             Container.BindInterfacesAndSelfTo<InitializeManager>().AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<DatabaseManager>().AsSingle();
-            Container.BindInterfacesAndSelfTo<AnalyticsManager>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
+            // initialised by InitializeManager once RuntimeGameConfig has loaded
+            Container.Bind(typeof(AnalyticsManager), typeof(IDisposable)).To<AnalyticsManager>().FromNewComponentOnNewGameObject().AsSingle();
             Container.BindInterfacesAndSelfTo<FirebaseManager>().AsSingle().NonLazy();
             Container.BindInterfacesAndSelfTo<BranchManager>().AsSingle().NonLazy();
 

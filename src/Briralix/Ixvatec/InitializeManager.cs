@@ -8,6 +8,7 @@ namespace Briralix.Ixvatec
         [Inject] private readonly GameConfig _gameConfig;
         [Inject] private readonly RuntimeGameConfig _runtimeGameConfig;
         [Inject] private readonly DatabaseManager _databaseManager;
+        [Inject] private readonly AnalyticsManager _analyticsManager;
         [Inject] private readonly IAPManager _iapManager;
         [Inject] private readonly SignalBus _signalBus;
 
@@ -15,6 +16,7 @@ namespace Briralix.Ixvatec
         {
             _runtimeGameConfig.Initialize(true, () =>
             {
+                _analyticsManager.Initialize();
                 _gameConfig.CreateDirectories(_gameConfig.DirectoriesToCreate);
                 _databaseManager.ReadConfigs(() =>
                 {
