@@ -17,7 +17,13 @@ namespace Tests
         {
             StartServer();
             var game = Boot();
-            if (!music) game.Click("_musicsToggler/_button");
+            if (!music)
+            {
+                game.Click("UIMainTabBar/_settingsButton");
+                game.Click("_musicsToggler/_button");
+                game.Click("UIMainTabBar/_libraryButton");
+            }
+
             OpenPicture(game, "img_cat");
             Assert.True(game.Click("UIViewerMenu/_musicButton"));
             StubLog.Clear();
