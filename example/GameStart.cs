@@ -32,12 +32,12 @@ namespace Example
             {
                 GameEnums.Scenes.Menu, new SceneSetup(
                     new[] { typeof(MainMenuInstaller), typeof(ImageListInstaller), typeof(SettingsInstaller), typeof(IAPInstaller), typeof(SharingInstaller) },
-                    new[] { typeof(UIImageList), typeof(UITopBannersManager), typeof(UISettingsMenu), typeof(UIOurGamesList), typeof(UIBottomBanner), typeof(CalendarController), typeof(UIWinMenu), typeof(UIDeleteImageWindow), typeof(UIBlackoutImage), typeof(UICamera) })
+                    new[] { typeof(UIImageList), typeof(UITopBannersManager), typeof(UISettingsMenu), typeof(UIOurGamesList), typeof(UIBottomBanner), typeof(CalendarController), typeof(UIWinMenu), typeof(UIRateUsDialog), typeof(UIDeleteImageWindow), typeof(UIBlackoutImage), typeof(UICamera) })
             },
             {
                 GameEnums.Scenes.Main, new SceneSetup(
                     new[] { typeof(ViewerInstaller), typeof(SharingInstaller), typeof(IAPInstaller), typeof(ImageListInstaller) },
-                    new[] { typeof(CameraManager), typeof(Briralix.Ixvatec.LayerImageItem), typeof(ScreenshotCamera), typeof(UISymbolsPanel), typeof(SetCanvasBounds), typeof(UIViewerMenu), typeof(UIMusicMenu), typeof(UIWinMenu), typeof(UIDeleteImageWindow), typeof(UITutorialMenu), typeof(UIBlackoutImage), typeof(UICamera) })
+                    new[] { typeof(CameraManager), typeof(Briralix.Ixvatec.LayerImageItem), typeof(ScreenshotCamera), typeof(UISymbolsPanel), typeof(SetCanvasBounds), typeof(UIViewerMenu), typeof(UIMusicMenu), typeof(UIWinMenu), typeof(UIRateUsDialog), typeof(UIDeleteImageWindow), typeof(UITutorialMenu), typeof(UIBlackoutImage), typeof(UICamera) })
             }
         };
 
