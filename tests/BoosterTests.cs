@@ -35,10 +35,11 @@ namespace Tests
             return count;
         }
 
+        // The sample settings: all-in becomes usable once most of the picture is coloured.
         [Fact]
         public void EmptyBoostersAreRefilledByAnAdAndTheWandFillsASymbolAndAllInThePicture()
         {
-            var game = OpenCat((GameEnums.RemoteConfigs.magic_all_in, "0.1"));
+            var game = OpenCat();
             Assert.Equal(0u, Count(GameEnums.SymbolItems.MagicWand));
             game.Click("MagicWand");
             Assert.True(game.Click("UIBusterAddMenu/RewardButton"));
@@ -52,10 +53,18 @@ namespace Tests
             Assert.Equal(2u, Count(GameEnums.SymbolItems.MagicWand));
 
             game.Click("AllIn");
+            Assert.Null(GameStart.FindByPath("UIBusterAddMenu/RewardButton"));
+            game.Click("Symbol 1");
+            foreach (var region in Regions("1"))
+            {
+                TapRegion(game, region);
+            }
+
+            game.Click("AllIn");
             game.Click("UIBusterAddMenu/RewardButton");
             Assert.True(game.Click("UIAllInDialog/ConfirmButton"));
             Engine.Run(2f);
-            Assert.All(Regions("1").Concat(Regions("3")), r => Assert.True(r.IsComplete, r.name));
+            Assert.All(Regions("3"), r => Assert.True(r.IsComplete, r.name));
             var allIn = Count(GameEnums.SymbolItems.AllIn);
             Assert.True(File.Exists(SavePath("MagicItems.save")));
 
@@ -64,6 +73,21 @@ namespace Tests
             Boot();
             Assert.Equal(2u, Count(GameEnums.SymbolItems.MagicWand));
             Assert.Equal(allIn, Count(GameEnums.SymbolItems.AllIn));
+        }
+
+        // Closing the empty wand's refill window without a video leaves it closed, the wand empty and not selected.
+        [Fact]
+        public void RefillWindowClosedWithoutARewardStaysClosed()
+        {
+            var game = OpenCat();
+            game.Click("MagicWand");
+            Assert.True(game.Click("UIBusterAddMenu/CloseButton"));
+            Engine.Run(1f);
+
+            Assert.Null(GameStart.FindByPath("UIBusterAddMenu/CloseButton"));
+            Assert.Equal(0u, Count(GameEnums.SymbolItems.MagicWand));
+            TapRegion(game, Regions("2")[0], 1f);
+            Assert.DoesNotContain(Regions("2"), r => r.IsComplete);
         }
 
         // booster_counts ("item-count" pairs, the first pair of an item counts) sets how many one rewarded ad gives.

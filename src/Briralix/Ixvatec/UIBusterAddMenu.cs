@@ -18,6 +18,7 @@ namespace Briralix.Ixvatec
         private GameEnums.SymbolItems _item;
         private Action<uint> _rewardCallback;
         private Action _closeCallback;
+        private bool _rewarded;
 
         private void Awake()
         {
@@ -31,6 +32,7 @@ namespace Briralix.Ixvatec
             _item = item;
             _rewardCallback = rewardCallback;
             _closeCallback = closeCallback;
+            _rewarded = false;
 
             _rewardButton.gameObject.SetActive(true);
             _doubleRewardButton.gameObject.SetActive(false);
@@ -44,6 +46,7 @@ namespace Briralix.Ixvatec
             _adsManager.PlayBoosterRewardAd(() =>
             {
                 _rewardCallback(1);
+                _rewarded = true;
                 _rewardButton.gameObject.SetActive(false);
                 _doubleRewardButton.gameObject.SetActive(true);
             });
@@ -63,7 +66,11 @@ namespace Briralix.Ixvatec
         {
             gameObject.SetActive(false);
             _signalBus.Fire(new OnWindowSignal(false));
-            _closeCallback();
+            // closed without a reward: the booster stays empty and is not selected
+            if (_rewarded)
+            {
+                _closeCallback();
+            }
         }
     }
 }
