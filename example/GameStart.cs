@@ -107,6 +107,14 @@ namespace Example
                     var xy = parts[1].Split(' ');
                     Tap(new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
                     break;
+                case "drag":
+                    var d = Numbers(parts[1]);
+                    Drag(new Vector2(d[0], d[1]), new Vector2(d[2], d[3]));
+                    break;
+                case "pinch":
+                    var p = Numbers(parts[1]);
+                    Pinch(new Vector2(p[0], p[1]), p[2], p[3]);
+                    break;
                 case "tree":
                     foreach (var item in UnityEngine.Object.FindObjectsOfType<Transform>())
                     {
@@ -133,6 +141,42 @@ namespace Example
             Engine.Step();
             Input.ClearTouches();
             Engine.Step();
+        }
+
+        // One finger moving from one point to the other.
+        public void Drag(Vector2 from, Vector2 to)
+        {
+            Gesture(t => new[] { Vector2.Lerp(from, to, t) });
+        }
+
+        // Two fingers about a point, their distance going from one length to the other.
+        public void Pinch(Vector2 centre, float from, float to)
+        {
+            Gesture(t =>
+            {
+                var half = new Vector2(Mathf.Lerp(from, to, t) / 2, 0);
+                return new[] { centre - half, centre + half };
+            });
+        }
+
+        // The fingers touch down where the gesture puts them at 0, move over a few frames to where it puts them at 1, and lift.
+        private static void Gesture(Func<float, Vector2[]> fingers)
+        {
+            const int frames = 10;
+            for (var i = 0; i <= frames + 1; i++)
+            {
+                var phase = i == 0 ? TouchPhase.Began : i > frames ? TouchPhase.Ended : TouchPhase.Moved;
+                Input.SetTouches(fingers(Math.Min(i, frames) / (float)frames).Select((point, finger) => Touch.Create(finger, point, phase)).ToArray());
+                Engine.Step();
+            }
+
+            Input.ClearTouches();
+            Engine.Step();
+        }
+
+        private static float[] Numbers(string text)
+        {
+            return text.Split(' ').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
         }
 
         public bool Click(string path)
