@@ -32,7 +32,7 @@ namespace Example
             {
                 GameEnums.Scenes.Menu, new SceneSetup(
                     new[] { typeof(MainMenuInstaller), typeof(ImageListInstaller), typeof(SettingsInstaller), typeof(IAPInstaller), typeof(SharingInstaller) },
-                    new[] { typeof(UIImageList), typeof(UITopBannersManager), typeof(UISettingsMenu), typeof(UIOurGamesList), typeof(UIBottomBanner), typeof(CalendarController), typeof(UIWinMenu), typeof(UIDeleteImageWindow), typeof(UIBlackoutImage), typeof(UICamera) })
+                    new[] { typeof(UIImageList), typeof(UITopBannersManager), typeof(UISettingsMenu), typeof(UIOurGamesList), typeof(UIBottomBanner), typeof(CalendarController), typeof(UIWinMenu), typeof(UIDeleteImageWindow), typeof(UIDailyRewardMenu), typeof(UIBlackoutImage), typeof(UICamera) })
             },
             {
                 GameEnums.Scenes.Main, new SceneSetup(

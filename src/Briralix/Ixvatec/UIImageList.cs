@@ -13,6 +13,7 @@ namespace Briralix.Ixvatec
         {
             _signalBus.Subscribe<HideCompletedToggleSignal>(OnHideCompletedToggle);
             ShowCategory();
+            _signalBus.Fire(new CheckDailyRewardSignal(false));
         }
 
         protected virtual void OnDestroy()
