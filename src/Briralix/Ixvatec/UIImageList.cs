@@ -20,6 +20,7 @@ namespace Briralix.Ixvatec
             _signalBus.Subscribe<CheckUnlockedImageSignal>(ShowCategory);
             CreateCategoryButtons();
             ShowCategory();
+            _signalBus.Fire(new CheckDailyRewardSignal(false));
         }
 
         protected virtual void OnDestroy()
