@@ -2,7 +2,6 @@ using System.Linq;
 using Briralix.Ixvatec;
 using Example;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -21,16 +20,21 @@ namespace Tests
 
         private static int Sounds() => Stubs.StubLog.Lines.Count(l => l.StartsWith("[Audio] play hitMissed") || l.StartsWith("[Audio] play brushHit"));
 
+        // A tap inside a region at the middle of the screen fills it: the blackout, the closed win menu and the symbols
+        // panel take no tap there.
         [Fact]
-        public void TheBlackoutOverTheScreenCentreShowsNothingBeforeOrAfterADrag()
+        public void ATapInsideARegionAtTheScreenCentreFillsIt()
         {
             var game = OpenCat();
-            var blackout = Object.FindObjectOfType<UIBlackoutImage>();
-            Assert.Empty(blackout.GetComponentsInChildren<Graphic>());
+            game.Click("Symbol 3");
+            var region = Region("Region 6");
+            var point = Camera.main.WorldToScreenPoint(region.transform.position + new Vector3(35, 20, 0));
+            Assert.InRange(point.x, 480, 540);
+            Assert.InRange(point.y, 810, 990);
 
-            game.Drag(new Vector2(540, 1300), new Vector2(300, 1000));
-            Engine.Run(0.5f);
-            Assert.Empty(blackout.GetComponentsInChildren<Graphic>());
+            game.Tap(new Vector2(point.x, point.y));
+            RunUntil(() => region.IsComplete);
+            Assert.True(region.IsComplete);
         }
 
         [Fact]
