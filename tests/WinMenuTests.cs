@@ -119,5 +119,16 @@ namespace Tests
             Assert.Equal("img_rose", RuntimeGameConfig.ImageItemKey);
             Assert.Equal("flowers", RuntimeGameConfig.CategoryItemKey);
         }
+
+        // A suggested picture under the win screen opens in the viewer.
+        [Fact]
+        public void SuggestedPictureOpensInTheViewer()
+        {
+            var game = CompleteCat();
+            var oldMenu = Object.FindObjectOfType<UIWinMenu>();
+            Assert.True(game.Click("Win/img_daily_nov/_button"));
+            RunUntil(() => oldMenu == null && Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Assert.Equal("img_daily_nov", RuntimeGameConfig.ImageItemKey);
+        }
     }
 }
