@@ -128,6 +128,7 @@ namespace Tests
             var oldMenu = Object.FindObjectOfType<UIWinMenu>();
             Assert.True(game.Click("Win/img_daily_nov/_button"));
             RunUntil(() => oldMenu == null && Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Assert.True(oldMenu == null);
             Assert.Equal("img_daily_nov", RuntimeGameConfig.ImageItemKey);
         }
     }
