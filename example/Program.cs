@@ -1,5 +1,5 @@
 // The start: boots the game as Unity would, then runs the commands of a file (or standard input):
-//   tap X Y | click PATH | wait SECONDS | quit
+//   tap X Y | drag X1 Y1 X2 Y2 | pinch X Y FROM TO | click PATH | wait SECONDS | tree | quit
 using System;
 using System.Collections.Generic;
 using System.IO;
