@@ -47,6 +47,14 @@ namespace Briralix
             }
         }
 
+        public void RequestReview()
+        {
+            using (var plugin = new AndroidJavaClass(PluginClassName))
+            {
+                plugin.CallStatic("RequestReview");
+            }
+        }
+
         private class PopupCallbackReceiver : MonoBehaviour
         {
             public void PopupCallbackHandler(string buttonIndex)

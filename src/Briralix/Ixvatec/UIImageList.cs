@@ -13,6 +13,7 @@ namespace Briralix.Ixvatec
         [SerializeField] private Button _baseCategoryButton;
 
         [Inject] private readonly RuntimeGameConfig _runtimeGameConfig;
+        [Inject] private readonly LocalizationManager _localizationManager;
 
         protected virtual void Start()
         {
@@ -36,13 +37,7 @@ namespace Briralix.Ixvatec
             {
                 var button = Instantiate(_baseCategoryButton, _baseCategoryButton.transform.parent);
                 button.name = category.Key;
-                string title;
-                if (!category.Value.Title.TryGetValue(ILocalizationWrapper.GetLocalizationKey(), out title))
-                {
-                    category.Value.Title.TryGetValue(ILocalizationWrapper.GetDefaultLocalizationKey(), out title);
-                }
-
-                button.GetComponentInChildren<Text>().text = title;
+                button.GetComponentInChildren<Text>().text = _localizationManager.GetValue(category.Value.Title);
                 button.onClick.AddListener(() => OnCategoryClick(category.Key));
             }
 

@@ -6,7 +6,6 @@ namespace Briralix.Ixvatec
 {
     public class UIRateUsDialog : MonoBehaviour, IInitializable
     {
-        private const string NativePluginClassName = "io.briralix.pixel.dialogplugin.DialogPlugin";
         private const string StoreUrl = "https://play.google.com/store/apps/details?id=";
         private const int HighRatingStars = 4;
 
@@ -14,6 +13,7 @@ namespace Briralix.Ixvatec
         [SerializeField] private Button _closeButton;
 
         [Inject] private readonly GameConfig _gameConfig;
+        [Inject] private readonly NativePopupManager _nativePopupManager;
         [Inject] private readonly SignalBus _signalBus;
 
         public void Initialize()
@@ -33,10 +33,7 @@ namespace Briralix.Ixvatec
             AnalyticsManager.LogRateUsShown(signal.Force);
             if (signal.UseNativeRateUs)
             {
-                using (var plugin = new AndroidJavaClass(NativePluginClassName))
-                {
-                    plugin.CallStatic("RequestReview");
-                }
+                _nativePopupManager.RequestReview();
                 UserPrefsManager.SetBoolean(GameEnums.UserPrefsKeys.rate_us_opened, true, true);
             }
             else
