@@ -29,28 +29,22 @@ namespace Tests
             return Regions().Where(i => i.Symbol.Key == symbol).ToArray();
         }
 
-        private static uint Count(GameEnums.SymbolItems item)
-        {
-            RuntimeGameConfig.Instance.Boosters.TryGetValue(item, out var count);
-            return count;
-        }
-
         // The sample settings: all-in becomes usable once most of the picture is coloured.
         [Fact]
         public void EmptyBoostersAreRefilledByAnAdAndTheWandFillsASymbolAndAllInThePicture()
         {
             var game = OpenCat();
-            Assert.Equal(0u, Count(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(0u, BoosterCount(GameEnums.SymbolItems.MagicWand));
             game.Click("MagicWand");
             Assert.True(game.Click("UIBusterAddMenu/RewardButton"));
             Assert.Contains("[AndroidModel] show video ad", Stubs.StubLog.Lines);
-            Assert.Equal(3u, Count(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(3u, BoosterCount(GameEnums.SymbolItems.MagicWand));
             game.Click("UIBusterAddMenu/CloseButton");
 
             TapRegion(game, Regions("2")[0], 1f);
             Assert.All(Regions("2"), r => Assert.True(r.IsComplete, r.name));
             Assert.DoesNotContain(Regions("1"), r => r.IsComplete);
-            Assert.Equal(2u, Count(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(2u, BoosterCount(GameEnums.SymbolItems.MagicWand));
 
             game.Click("AllIn");
             Assert.Null(GameStart.FindByPath("UIBusterAddMenu/RewardButton"));
@@ -65,14 +59,14 @@ namespace Tests
             Assert.True(game.Click("UIAllInDialog/ConfirmButton"));
             Engine.Run(2f);
             Assert.All(Regions("3"), r => Assert.True(r.IsComplete, r.name));
-            var allIn = Count(GameEnums.SymbolItems.AllIn);
+            var allIn = BoosterCount(GameEnums.SymbolItems.AllIn);
             Assert.True(File.Exists(SavePath("MagicItems.save")));
 
             // the counts are saved: a new start reads them back
             Restart(game);
             Boot();
-            Assert.Equal(2u, Count(GameEnums.SymbolItems.MagicWand));
-            Assert.Equal(allIn, Count(GameEnums.SymbolItems.AllIn));
+            Assert.Equal(2u, BoosterCount(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(allIn, BoosterCount(GameEnums.SymbolItems.AllIn));
         }
 
         // Closing the empty wand's refill window without a video leaves it closed, the wand empty and not selected.
@@ -85,7 +79,7 @@ namespace Tests
             Engine.Run(1f);
 
             Assert.Null(GameStart.FindByPath("UIBusterAddMenu/CloseButton"));
-            Assert.Equal(0u, Count(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(0u, BoosterCount(GameEnums.SymbolItems.MagicWand));
             TapRegion(game, Regions("2")[0], 1f);
             Assert.DoesNotContain(Regions("2"), r => r.IsComplete);
         }
@@ -100,7 +94,7 @@ namespace Tests
             var game = OpenCat((GameEnums.RemoteConfigs.booster_counts, boosterCounts));
             game.Click("MagicWand");
             game.Click("UIBusterAddMenu/RewardButton");
-            Assert.Equal(expected, Count(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(expected, BoosterCount(GameEnums.SymbolItems.MagicWand));
         }
 
         [Fact]
@@ -113,7 +107,7 @@ namespace Tests
 
             TapRegion(game, Regions("3")[0], 1f);
             Assert.All(Regions("3"), r => Assert.True(r.IsComplete, r.name));
-            Assert.Equal(0u, Count(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(0u, BoosterCount(GameEnums.SymbolItems.MagicWand));
         }
     }
 }

@@ -13,12 +13,6 @@ namespace Tests
 {
     public class DailyRewardTests : TestGame
     {
-        private static uint Count(GameEnums.SymbolItems item)
-        {
-            RuntimeGameConfig.Instance.Boosters.TryGetValue(item, out var count);
-            return count;
-        }
-
         [Fact]
         public void NewPlayerTakesTheMenusDailyBonusAndTheViewerShowsItsBoosters()
         {
@@ -54,14 +48,14 @@ namespace Tests
             config.SetRemoteConfigValue(GameEnums.RemoteConfigs.reward_boosters, "1-3,2-1");
             config.SetRemoteConfigValue(GameEnums.RemoteConfigs.reward_booster_min, "2");
             config.SetRemoteConfigValue(GameEnums.RemoteConfigs.reward_booster_count_max, "1");
-            var wand = Count(GameEnums.SymbolItems.MagicWand);
-            var allIn = Count(GameEnums.SymbolItems.AllIn);
+            var wand = BoosterCount(GameEnums.SymbolItems.MagicWand);
+            var allIn = BoosterCount(GameEnums.SymbolItems.AllIn);
             game.Click("_devDailyRewardButton");
             game.Click("UIDailyRewardMenu/_doubleRewardButton");
             RunUntil(() => GameStart.FindByPath("UIDailyRewardMenu") == null);
 
-            Assert.Equal(wand + 6, Count(GameEnums.SymbolItems.MagicWand));
-            Assert.Equal(allIn + 2, Count(GameEnums.SymbolItems.AllIn));
+            Assert.Equal(wand + 6, BoosterCount(GameEnums.SymbolItems.MagicWand));
+            Assert.Equal(allIn + 2, BoosterCount(GameEnums.SymbolItems.AllIn));
             Assert.Contains("[Firebase] event daily_bonus_tapped_double {has_reward=True, factor=2}", StubLog.Lines);
             Assert.Contains(StubLog.Lines, l => l.StartsWith("[Firebase] event daily_bonus_get_double {") && l.EndsWith("factor=2}"));
         }

@@ -138,6 +138,15 @@ namespace Tests
             return UnityEngine.Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Where(i => i.Symbol != null).OrderBy(i => i.name).ToArray();
         }
 
+        protected static Briralix.Ixvatec.LayerImageItem Region(string name) => Regions().Single(r => r.name == name);
+
+        // The player's count of a booster.
+        protected static uint BoosterCount(GameEnums.SymbolItems item)
+        {
+            RuntimeGameConfig.Instance.Boosters.TryGetValue(item, out var count);
+            return count;
+        }
+
         // A touch at the region's point on the screen, then the given simulated time.
         protected static void TapRegion(GameStart game, Briralix.Ixvatec.LayerImageItem region, float settle = 0.5f)
         {

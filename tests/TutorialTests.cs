@@ -18,11 +18,6 @@ namespace Tests
             Engine.Run(1f);
         }
 
-        private static Briralix.Ixvatec.LayerImageItem Region(string name)
-        {
-            return Object.FindObjectsOfType<Briralix.Ixvatec.LayerImageItem>().Single(i => i.name == name);
-        }
-
         // The last step the tutorial logged (0: none).
         private static int Step()
         {

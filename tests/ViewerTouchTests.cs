@@ -16,8 +16,6 @@ namespace Tests
             return game;
         }
 
-        private static Briralix.Ixvatec.LayerImageItem Region(string name) => Regions().Single(r => r.name == name);
-
         private static int Sounds() => Stubs.StubLog.Lines.Count(l => l.StartsWith("[Audio] play hitMissed") || l.StartsWith("[Audio] play brushHit"));
 
         // A tap inside a region at the middle of the screen fills it: the blackout, the closed win menu and the symbols
