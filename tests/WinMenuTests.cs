@@ -120,6 +120,21 @@ namespace Tests
             Assert.Equal("flowers", RuntimeGameConfig.CategoryItemKey);
         }
 
+        // Back from a picture opened by next leads to the menu's library, not to the viewer again.
+        [Fact]
+        public void BackFromThePictureOpenedByNextReturnsToTheLibrary()
+        {
+            var game = CompleteCat(true);
+            var oldMenu = Object.FindObjectOfType<UIWinMenu>();
+            Assert.True(game.Click("UIWinMenu/_nextButton"));
+            RunUntil(() => oldMenu == null && Object.FindObjectsOfType<UISymbolItem>().Length > 0);
+            Engine.Run(1f);
+
+            Assert.True(game.Click("UIViewerMenu/_backButton"));
+            RunUntil(() => GameStart.FindByPath("img_cat/_button") != null);
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        }
+
         // A suggested picture under the win screen opens in the viewer.
         [Fact]
         public void SuggestedPictureOpensInTheViewer()

@@ -28,7 +28,7 @@ namespace Briralix.Ixvatec
         {
             foreach (var item in _gameConfig.Scenes)
             {
-                if (item.Value == SceneManager.GetActiveScene().name)
+                if (item.Value == SceneManager.GetActiveScene().name && item.Key != scene)
                 {
                     _previousScene = item.Key;
                 }
