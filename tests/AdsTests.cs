@@ -54,7 +54,7 @@ namespace Tests
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         }
 
-        // Rewarded videos count per day and per kind: the first of a day starts the count at 1.
+        // Rewarded videos count per day and per kind: the first of a day starts the count at 1; each is reported shown once.
         [Fact]
         public void RewardedVideosAreCountedPerDay()
         {
@@ -68,6 +68,7 @@ namespace Tests
             Assert.Equal(DateTime.Today, limit.Timestamp);
             Assert.Equal(2, limit.GetValue(GameEnums.RemoteConfigs.booster_unlock_reward_limit_per_day));
             Assert.Equal(1, limit.GetValue(GameEnums.RemoteConfigs.image_unlock_reward_limit_per_day));
+            Assert.Equal(3, StubLog.Lines.Count(l => l == "[AndroidModel] show video ad"));
         }
 
         // An interstitial waits for the session's start delay and then for the interval since the last one closed.

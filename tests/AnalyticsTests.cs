@@ -77,5 +77,25 @@ namespace Tests
             Assert.Equal(reported ? 1 : 0, Count("[Facebook] event watched_3_rewarded"));
             Assert.Equal(5, Count("[Firebase] event reward_success {type=BoosterBounty}"));
         }
+
+        // The run time counts in minutes when the manager is disposed (it leaves with the first scene): 90 seconds on the
+        // terms of use reach an event of one minute, not one of two.
+        [Fact]
+        public void AppRunTimeIsCountedInMinutes()
+        {
+            var data = CopyServerData(Server);
+            File.WriteAllText(Path.Combine(data, "db", "events.json"), "{\"events\":{"
+                + "\"one\":{\"event_id\":\"ran_1_minute\",\"type\":\"AppRunMinutes\",\"count\":1},"
+                + "\"two\":{\"event_id\":\"ran_2_minutes\",\"type\":\"AppRunMinutes\",\"count\":2}}}");
+            StartServer(data);
+            var game = GameStart.Boot(config => config.DefaultServer = Server);
+            RunUntil(() => GameStart.FindByPath("UIGdprWindow/_acceptButton") != null);
+            Engine.Run(90f);
+            game.Click("UIGdprWindow/_acceptButton");
+            RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Menu");
+
+            Assert.Equal(1, Count("[Firebase] event ran_1_minute"));
+            Assert.Equal(0, Count("[Firebase] event ran_2_minutes"));
+        }
     }
 }

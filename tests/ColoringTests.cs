@@ -62,6 +62,21 @@ namespace Tests
             Assert.Equal(256, ScreenshotWidth(Path.Combine(screenshots, "img_cat_s.png")));
         }
 
+        // A cached picture bundle that holds no picture is removed from the cache, so that the next open downloads it again.
+        [Fact]
+        public void CachedBundleWithoutAPictureIsRemovedFromTheCache()
+        {
+            StartServer();
+            var game = Boot();
+            var cached = Path.Combine(DataPath, "bundles", "images", "Android", "img_cat.bundle");
+            Directory.CreateDirectory(Path.GetDirectoryName(cached));
+            File.WriteAllText(cached, "{\"assets\": {\"img_cat\": {\"name\": \"img_cat\", \"components\": []}}}");
+
+            game.Click("img_cat/_button");
+            RunUntil(() => Stubs.StubLog.Lines.Any(l => l.StartsWith("[Popup]")));
+            Assert.False(File.Exists(cached));
+        }
+
         [Fact]
         public void TapOnARegionOfAnotherSymbolMissesAndProgressIsSaved()
         {

@@ -27,11 +27,13 @@ namespace Briralix
         {
             CreateInstance();
             Callback = callback;
-            AndroidJavaClass jc = new AndroidJavaClass("io.briralix.pixel.dialogplugin.DialogPlugin");
-            jc.CallStatic("ShowActionSheet",
-                LocalizationManager.GetValue(LocalizationKey.share_as),
-                3, new string[] { LocalizationManager.GetValue(LocalizationKey.photo), LocalizationManager.GetValue(LocalizationKey.video), LocalizationManager.GetValue(LocalizationKey.no_button) },
-                s_instance.name, "SharePhotoVideoActionSheetCallbackHandler");
+            using (AndroidJavaClass jc = new AndroidJavaClass("io.briralix.pixel.dialogplugin.DialogPlugin"))
+            {
+                jc.CallStatic("ShowActionSheet",
+                    LocalizationManager.GetValue(LocalizationKey.share_as),
+                    3, new string[] { LocalizationManager.GetValue(LocalizationKey.photo), LocalizationManager.GetValue(LocalizationKey.video), LocalizationManager.GetValue(LocalizationKey.no_button) },
+                    s_instance.name, "SharePhotoVideoActionSheetCallbackHandler");
+            }
         }
 
 

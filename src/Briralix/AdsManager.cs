@@ -164,7 +164,7 @@ namespace Briralix
 
 		public void Dispose()
 		{
-			
+			_signalBus.TryUnsubscribe<OnBuySubscriptionSignal>(OnBuySubscription);
 		}
 
 		public void LateDispose()
@@ -325,15 +325,11 @@ namespace Briralix
 		public void PlayRewardAd(Action rewardCallback, Action cancelCallback = null)
 		{
 			PlayRewardAd(GameEnums.RewardType.CoinBounty, rewardCallback, Appodeal.REWARDED_VIDEO, cancelCallback);
-			
-			AndroidModel.AdShowVideoAd();
 		}
 
 		public void PlayRewardNextDayPictureAd(Action rewardCallback, Action cancelCallback = null)
 		{
 			PlayRewardAd(GameEnums.RewardType.NextDayPicture, rewardCallback, Appodeal.REWARDED_VIDEO, cancelCallback);
-			
-			AndroidModel.AdShowVideoAd();
 		}
 
 		public void PlayFakeInterRewardAd(InterstitialPlacement placement, Action rewardCallback, Action cancelCallback = null)

@@ -68,7 +68,7 @@ namespace Briralix
                 }
 
                 var clip = _gameConfig.Sounds[sound];
-                _currentSounds[sound] = Time.unscaledTime + clip.length;
+                _currentSounds[sound] = Time.unscaledTime + (clip != null ? clip.length : 0f);
 
                 PlayOneShot(clip);
             }

@@ -91,7 +91,8 @@ namespace Briralix.Ixvatec
         }
         public void Dispose()
         {
-            CheckEvent(GameEnums.AutoEventsType.AppRunMinutes, (int)Time.timeSinceLevelLoad);
+            _signalBus.TryUnsubscribe<FirebaseInitializeSignal>(OnFirebaseInitialize);
+            CheckEvent(GameEnums.AutoEventsType.AppRunMinutes, (int)(Time.timeSinceLevelLoad / 60f));
         }
         private void OnApplicationPause(bool pauseStatus)
         {

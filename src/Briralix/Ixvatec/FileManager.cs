@@ -86,7 +86,7 @@ namespace Briralix.Ixvatec
         {
             try
             {
-                var localPath = GetLocalPath(_gameConfig.GetBundlePath(), _gameConfig.GetImagesBundlePath(), fileName);
+                var localPath = GetLocalPath(Application.persistentDataPath, _gameConfig.GetBundlePath(), _gameConfig.GetImagesBundlePath(), fileName);
                 if (File.Exists(localPath))
                     File.Delete(localPath);
             }
@@ -417,9 +417,9 @@ namespace Briralix.Ixvatec
                 yield return new WaitUntil(() => task.IsCompleted || task.IsFaulted);
 
                 DebugManager.LogFormat("SaveScreenshotCoroutine: {0} ({1}) - {2}", fileName, userScreenshotsPath,
-                    task.IsCompleted);
+                    !task.IsFaulted);
                 if (callback != null)
-                    callback(userScreenshotsPath);
+                    callback(task.IsFaulted ? null : userScreenshotsPath);
             }
             else
             {

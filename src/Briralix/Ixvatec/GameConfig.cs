@@ -226,7 +226,11 @@ namespace Briralix.Ixvatec
         {
             get
             {
+#if UNITY_IOS
+                return ZendeskDomainIos;
+#else
                 return ZendeskDomainAndroid;
+#endif
             }
         }
 

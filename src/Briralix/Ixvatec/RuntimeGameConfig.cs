@@ -618,9 +618,9 @@ namespace Briralix.Ixvatec
         {
             lock (_objectForSavingList)
             {
-                if (_savingItems.Contains(path))
+                while (_savingItems.Contains(path))
                 {
-                    return;
+                    System.Threading.Monitor.Wait(_objectForSavingList);
                 }
 
                 _savingItems.Add(path);
@@ -694,6 +694,7 @@ namespace Briralix.Ixvatec
                 lock (_objectForSavingList)
                 {
                     _savingItems.Remove(path);
+                    System.Threading.Monitor.PulseAll(_objectForSavingList);
                 }
             }
         }
@@ -732,9 +733,9 @@ namespace Briralix.Ixvatec
         {
             lock (_objectForSavingList)
             {
-                if (_savingItems.Contains(path))
+                while (_savingItems.Contains(path))
                 {
-                    return;
+                    System.Threading.Monitor.Wait(_objectForSavingList);
                 }
 
                 _savingItems.Add(path);
@@ -776,6 +777,7 @@ namespace Briralix.Ixvatec
                 lock (_objectForSavingList)
                 {
                     _savingItems.Remove(path);
+                    System.Threading.Monitor.PulseAll(_objectForSavingList);
                 }
             }
         }

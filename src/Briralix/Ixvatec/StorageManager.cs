@@ -350,7 +350,9 @@ namespace Briralix.Ixvatec
             // written beside and moved in, so that a half-written file is never taken for a cached one
             var tempPath = localPath + ".download";
             File.WriteAllBytes(tempPath, data);
-            File.Move(tempPath, localPath, true);
+            if (File.Exists(localPath))
+                File.Delete(localPath);
+            File.Move(tempPath, localPath);
         }
 
         private static void DeleteFile(string localPath)
