@@ -242,12 +242,6 @@ public static class GameEnums
         premium_subscription_month_trial_8 = 10
     }
 
-    /// <summary>Subscription products as the native store side names them; values of PaymentKeys.</summary>
-    public static class SubscriptionProducts
-    {
-        public const PaymentKeys None = PaymentKeys.none;
-    }
-
     /// <summary>Where a paid banner was opened from (reported to analytics).</summary>
     public enum BannerPlacements
     {

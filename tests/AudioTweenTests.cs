@@ -99,7 +99,7 @@ namespace Tests
         }
 
         // With a linear speed curve a tween's value moves evenly over its time, waits its delay forward, and on reaching
-        // its end stops and calls back; played back it returns to the start.
+        // its end stops and calls back; played back it returns to the start; a finish callback may play it again.
         [Fact]
         public void TweenValueMovesEvenlyToItsEndAndBack()
         {
@@ -129,6 +129,12 @@ namespace Tests
             Engine.Run(0.5f);
             Assert.InRange(group.alpha, 0.45f, 0.55f);
             Engine.Run(0.6f);
+            Assert.Equal(1f, group.alpha, 3);
+
+            tween.Play(true, null, () => tween.Play(false));
+            Engine.Run(1.7f);
+            Assert.True(tween.Active);
+            Engine.Run(1f);
             Assert.Equal(1f, group.alpha, 3);
         }
     }

@@ -56,6 +56,7 @@ namespace Tests
 
             game.Click("AllIn");
             game.Click("UIBusterAddMenu/RewardButton");
+            Assert.Equal(1u, BoosterCount(GameEnums.SymbolItems.AllIn));
             Assert.True(game.Click("UIAllInDialog/ConfirmButton"));
             Engine.Run(2f);
             Assert.All(Regions("3"), r => Assert.True(r.IsComplete, r.name));

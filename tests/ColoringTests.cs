@@ -62,6 +62,22 @@ namespace Tests
             Assert.Equal(256, ScreenshotWidth(Path.Combine(screenshots, "img_cat_s.png")));
         }
 
+        // The replay started while a tapped region still fills: the picture still completes and the win menu opens.
+        [Fact]
+        public void PictureCompletesAfterAReplayStartedDuringAFill()
+        {
+            var game = OpenPicture("img_cat");
+            game.Click("Symbol 1");
+            var bus = Object.FindObjectOfType<Zenject.SceneContext>().Container.Resolve<Zenject.SignalBus>();
+            TapRegion(game, Regions().First(r => r.Symbol.Key == "1"), 0f);
+            bus.Fire(new ColoringReplayPlaySignal());
+            Engine.Run(5f);
+
+            ColourPicture(game);
+            RunUntil(() => RuntimeGameConfig.Instance.IsImageCompleted("img_cat"));
+            Assert.True(RuntimeGameConfig.Instance.IsImageCompleted("img_cat"));
+        }
+
         // A cached picture bundle that holds no picture is removed from the cache, so that the next open downloads it again.
         [Fact]
         public void CachedBundleWithoutAPictureIsRemovedFromTheCache()
@@ -137,6 +153,26 @@ namespace Tests
             bus.Fire(new HideCompletedToggleSignal(true));
             Engine.Run(0.5f);
             Assert.Equal(new[] { "img_bonus" }, Listed());
+        }
+
+        // Relisted three times while the settings page hides it (hide completed on, off, on), the library shows the last list.
+        [Fact]
+        public void LibraryRelistedWhileHiddenShowsTheLastList()
+        {
+            StartServer();
+            var game = Boot();
+            RuntimeGameConfig.Instance.ProgressImagesGlobal.Images["img_cat"] = new Briralix.Ixvatec.Management.GameConfig.ProgressImagesGlobalModel.SavedImageModel { Completed = true };
+            game.Click("UIMainTabBar/_settingsButton");
+            for (var i = 0; i < 3; i++)
+            {
+                game.Click("_hideCompletedToggler/_button");
+                Engine.Run(1f);
+            }
+
+            game.Click("UIMainTabBar/_libraryButton");
+            Engine.Run(1f);
+            Assert.True(RuntimeGameConfig.Instance.Settings.HideCompleted);
+            Assert.Equal(new[] { "img_owl" }, Listed());
         }
 
         private static string[] Listed()

@@ -62,7 +62,7 @@ namespace Tests
             RunUntil(() => Stubs.StubLog.Lines.Any(l => l.StartsWith("[Share]")));
             Assert.Contains(Stubs.StubLog.Lines, l => l.StartsWith("[ActionSheet]") && l.EndsWith("-> Photo"));
             var jpg = Path.Combine(DataPath, "user_screenshots", "img_cat.jpg");
-            Assert.Contains(Stubs.StubLog.Lines, l => l.StartsWith("[Share] share image/png") && l.Contains(jpg));
+            Assert.Contains(Stubs.StubLog.Lines, l => l.StartsWith("[Share] share image/jpeg") && l.Contains(jpg));
             Assert.True(new FileInfo(jpg).Length > 0);
         }
 

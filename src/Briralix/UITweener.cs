@@ -226,14 +226,14 @@ namespace Briralix
                 yield return null;
             }
 
+            _currentCoroutine = null;
+
             if (_finishCallback != null)
             {
                 var callback = _finishCallback;
                 _finishCallback = null;
                 callback.SafeInvoke();
             }
-
-            _currentCoroutine = null;
         }
 
         public virtual void SetFinishValue(U value)

@@ -704,6 +704,7 @@ namespace Briralix.Ixvatec
                 _coroutineManager.StopCoroutine(hideImageItemCoroutine);
             }
             _hideImageItemCoroutines.Clear();
+            _actionCount = 0;
         }
 
         private void ResetImagesAfterColoringReplay()

@@ -356,6 +356,7 @@ namespace Briralix.Ixvatec
                     _changeNumberOpacityCoroutine = null;
                 }
                 
+                _lastNumberOpacity = value;
                 SetNumberMeshOpacity(value);
             }
         }
@@ -545,11 +546,14 @@ namespace Briralix.Ixvatec
         private void OnDestroy()
         {                
             if (_createHiddenMaterial != null) Object.Destroy(_createHiddenMaterial);
-            if (_createNumberMaterial != null) Object.Destroy(_createNumberMaterial);
             
             if (_instance == this)
             {
                 foreach (var m in _createHiddenMaterials)
+                {
+                    Destroy(m);
+                }
+                foreach (var m in _numbersMaterials.Values)
                 {
                     Destroy(m);
                 }

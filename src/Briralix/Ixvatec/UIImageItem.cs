@@ -111,13 +111,11 @@ namespace Briralix.Ixvatec
                     _previewQuality = _maxPreviewQuality;
                 }
             }
-            else
-            {
-                if (_button != null)
-                    _button.onClick.AddListener(OnClick);
-                if (_idText != null)
-                    _idText.enabled = DebugModeManager.isDebugBuild;
-            }
+
+            if (_button != null)
+                _button.onClick.AddListener(OnClick);
+            if (_idText != null)
+                _idText.enabled = DebugModeManager.isDebugBuild;
         }
 
         private IEnumerator Start()
@@ -226,7 +224,6 @@ namespace Briralix.Ixvatec
             {
                 if (_countedImpressedCoroutine == null && CheckImpressed())
                 {
-                    _countedImpressed = true;
                     _countedImpressedCoroutine = _coroutineManager.StartCoroutine(CountedImpressedCoroutine());
                 }
                 yield return _waiter;
@@ -255,6 +252,7 @@ namespace Briralix.Ixvatec
             yield return new WaitForSeconds(5);
             if (CheckImpressed())
             {
+                _countedImpressed = true;
                 AnalyticsManager.LogImageImpressions(_imageItem.Key, _listType);
             }
             _countedImpressedCoroutine = null;

@@ -52,6 +52,7 @@ namespace Briralix.Ixvatec
 
                 _items.Clear();
             }
+            _newItems.Clear();
 
             if (_scrollViewOcclusion != null)
             {

@@ -42,6 +42,19 @@ namespace Briralix.Ixvatec
             }
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (_signalBus != null && _symbol != null)
+            {
+                _signalBus.TryUnsubscribe<ProgressImageItemsSignal>(OnProgressImageSignal);
+                _signalBus.TryUnsubscribe<ContinueColoringImageSignal>(OnContinueColoringImage);
+                _signalBus.TryUnsubscribe<ScrollBannerViewSignal>(OnAdsBannerView);
+                _signalBus.TryUnsubscribe<OnSharingZoominSignal>(OnSharingZoomin);
+                _signalBus.TryUnsubscribe<OnSharingZoomoutFinishedSignal>(OnSharingZoomoutFinished);
+            }
+        }
+
         protected override void SelectSymbol()
         {
             if (_deactivate)
@@ -147,7 +160,8 @@ namespace Briralix.Ixvatec
                 
                 if (!TutorialManager.Activate)
                 {
-                    ConfirmReward();
+                    OpenDialog(true);
+                    DeclineReward();
                     AnalyticsManager.LogBoosterItemAdd(RuntimeGameConfig.ImageItemKey,
                         _magicItem.ToString(), UISymbolItem.LastColor, CurrentCount, 1);
                 }

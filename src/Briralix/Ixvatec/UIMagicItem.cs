@@ -81,6 +81,17 @@ namespace Briralix.Ixvatec
             }
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (_signalBus != null && _symbol != null)
+            {
+                _signalBus.TryUnsubscribe<UseSymbolSignal>(OnUseSymbol);
+                _signalBus.TryUnsubscribe<AddMagicItemSignal>(OnAddMagicItem);
+                _signalBus.TryUnsubscribe<OnBuySubscriptionSignal>(OnBuySubscription);
+            }
+        }
+
         protected override void SelectSymbol()
         {
             var needUse = true;

@@ -98,7 +98,7 @@ namespace Briralix.Ixvatec
             }
             }
 
-            if (IAPNativeManager.DefaultProduct != GameEnums.SubscriptionProducts.None)
+            if (IAPNativeManager.DefaultProduct != GameEnums.PaymentKeys.none)
             {
                 OpenAfterGdprBanner(_ => { }, GameEnums.BannerPlacements.after_gdpr);
             }

@@ -40,7 +40,7 @@ namespace Briralix.Ixvatec
 				_monoBehaviourManager.OnSceneLoadedSignal += OnSceneLoaded;
 			}
 
-			_currentSplashScreen.Active();
+			_instance._currentSplashScreen.Active();
 		}
 
 		private void Awake()
@@ -188,7 +188,7 @@ namespace Briralix.Ixvatec
 
                 Destroy(_viewerSplashScreen._rawImage.gameObject);
 
-                if(image.texture != null)
+                if(image.texture != null && _texturesManager != null)
                 {
                     _texturesManager.RemoveImageTexture(image.texture.name);
                 }

@@ -59,7 +59,6 @@ namespace Briralix.Ixvatec
             _callback = callback;
             _button.onClick.AddListener(() =>
             {
-                AudioManager.PlayOneShot(GameEnums.Sounds.BUTTON);
                 OnButtonRightClick();
             });
             _scrollSnap.OnSelectionPageChangedEvent.AddListener(OnSelectionPageChangedEvent);

@@ -61,6 +61,7 @@ namespace Briralix.Ixvatec
         [Inject] private readonly SignalBus _signalBus;
 
         private readonly ImageModel[] _nextImages = new ImageModel[2];
+        private Coroutine _hashtagCoroutine;
         private bool _hasClose;
         private readonly object _backObject = new object();
         private Texture2D _texture;
@@ -268,7 +269,7 @@ namespace Briralix.Ixvatec
             {
                 case GameEnums.SharingMenuStatus.AlreadyStarted:
                     SetObjectStatus(_restartButton, false);
-                    SetObjectStatus(_continueButton, canDeleteImage);
+                    SetObjectStatus(_continueButton, true);
                     SetObjectStatus(_deleteButton, canDeleteImage);
                     break;
                 case GameEnums.SharingMenuStatus.FinishColoring:
@@ -348,7 +349,9 @@ namespace Briralix.Ixvatec
                 _backButtonManager.RemoveAction(_backObject);
 
             _hashtagCanvasGroup.alpha = 0f;
-            StopCoroutine(ShowHashtagCoroutine());
+            if (_hashtagCoroutine != null)
+                _coroutineManager.StopCoroutine(_hashtagCoroutine);
+            System.Array.Clear(_nextImages, 0, _nextImages.Length);
         }
 
         private void SetPremiumImage(bool premium = false)
@@ -1095,7 +1098,7 @@ namespace Briralix.Ixvatec
             if (_nativeShareButton.Active)
             {
                 AudioManager.PlayOneShot(GameEnums.Sounds.ui_click);
-                _coroutineManager.StartCoroutine(ShowHashtagCoroutine());
+                _hashtagCoroutine = _coroutineManager.StartCoroutine(ShowHashtagCoroutine());
                 _nativeShareButton.PlayLoading();
                 if (canShareVideo)
                 {
@@ -1168,7 +1171,7 @@ namespace Briralix.Ixvatec
                 SaveImage(ref pngBytes, fullPath =>
                 {
                     UniClipboard.SetText(_gameConfig.GetRemoteConfigValue(GameEnums.RemoteConfigs.hashtag_url, ""));
-                    NativeShare.Share(sharingWords, fullPath, null, LocalizationManager.GetValue(LocalizationKey.sharing_subject), "image/png", true, "Select sharing app");
+                    NativeShare.Share(sharingWords, fullPath, null, LocalizationManager.GetValue(LocalizationKey.sharing_subject), "image/jpeg", true, "Select sharing app");
                     callback();
                     AnalyticsManager.LogSharing(RuntimeGameConfig.ImageItemKey, "imageNative");
                 });
@@ -1176,6 +1179,7 @@ namespace Briralix.Ixvatec
             catch (System.Exception e)
             {
                 DebugManager.LogException(e);
+                callback();
             }
         }
 

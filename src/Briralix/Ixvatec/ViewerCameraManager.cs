@@ -47,7 +47,7 @@ namespace Briralix.Ixvatec
 			set
 			{
 				_camera.orthographicSize = Mathf.Clamp(value * _cameraMinMaxOrthoZoom.y, _cameraMinMaxOrthoZoom.x, _cameraMinMaxOrthoZoom.y);
-				if (onZooming != null) { onZooming(value); }
+				if (onZooming != null) { onZooming(ZoomCoef); }
 			}
 		}
 
