@@ -88,5 +88,33 @@ namespace Tests
             Assert.Equal(canShow, Logged("[Ads] interstitial shown inter-phone"));
             Assert.False(mopub.CanShowInterstitial());
         }
+
+        // The ad wrapper logs the messages of its log level and above: at debug all of them, at info no debug message.
+        [Fact]
+        public void AdWrapperLogsFromItsLogLevelUp()
+        {
+            var console = Console.Out;
+            var output = new System.IO.StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Logger.CurrentLogLevel = MoPubBase.LogLevel.MPLogLevelDebug;
+                Logger.Log("debug message");
+                Logger.LogError("error message");
+                Logger.CurrentLogLevel = MoPubBase.LogLevel.MPLogLevelInfo;
+                Logger.Log("hidden message");
+                Logger.LogWarning("warning message");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            var lines = output.ToString();
+            Assert.Contains("debug message", lines);
+            Assert.Contains("error message", lines);
+            Assert.Contains("warning message", lines);
+            Assert.DoesNotContain("hidden message", lines);
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace MopubWrapperPackage
         {
             if (CurrentLogLevel == MoPubBase.LogLevel.MPLogLevelNone) return;
 
-            if ((int)CurrentLogLevel >= DebugLevel)
+            if ((int)CurrentLogLevel <= DebugLevel)
             {
                 Debug.LogFormat("[MopubWrapperPackage] {0}", message);
             }
@@ -23,7 +23,7 @@ namespace MopubWrapperPackage
         {
             if (CurrentLogLevel == MoPubBase.LogLevel.MPLogLevelNone) return;
 
-            if ((int)CurrentLogLevel >= WarningLevel)
+            if ((int)CurrentLogLevel <= WarningLevel)
             {
                 Debug.LogWarningFormat("[MopubWrapperPackage]  {0}", message);
             }
@@ -32,7 +32,7 @@ namespace MopubWrapperPackage
         {
             if (CurrentLogLevel == MoPubBase.LogLevel.MPLogLevelNone) return;
 
-            if ((int)CurrentLogLevel >= ErrorLevel)
+            if ((int)CurrentLogLevel <= ErrorLevel)
             {
                 Debug.LogErrorFormat("[MopubWrapperPackage]  {0}", message);
             }

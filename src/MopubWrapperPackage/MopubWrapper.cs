@@ -237,7 +237,7 @@ namespace MopubWrapperPackage
 
             m_lastInterstitialTime = DateTime.Now;
 
-            EnableBannerRefresh(true);
+            EnableBannerRefresh(!IsBannerHidden);
         }
 
         private void OnRewardedVideoLoadedEvent(string adUnitId)
