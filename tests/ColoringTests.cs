@@ -62,7 +62,7 @@ namespace Tests
             Assert.Equal(256, ScreenshotWidth(Path.Combine(screenshots, "img_cat_s.png")));
         }
 
-        // The replay started while a tapped region still fills: the picture still completes and the win menu opens.
+        // The replay started while a tapped region still fills: the picture still completes (the finish page is not held up).
         [Fact]
         public void PictureCompletesAfterAReplayStartedDuringAFill()
         {
