@@ -38,8 +38,8 @@ namespace MopubWrapperPackage
 
         private DateTime m_requestAdsTime = DateTime.MinValue;
 
-        private float m_startInterstitialDelay = (0 * 60f);
-        private float m_interstitialInterval = (30f);
+        private float m_startInterstitialDelay = 0 * 60f;
+        private float m_interstitialInterval = 30f;
         private DateTime m_lastInterstitialTime = DateTime.MinValue;
 
         #region Events
@@ -294,7 +294,7 @@ namespace MopubWrapperPackage
             RequestReward();
         }
 
-        private void OnRewardedVideoReceivedRewardEvent(string adUnitId, string s2, float f)
+        private void OnRewardedVideoReceivedRewardEvent(string adUnitId, string label, float amount)
         {
             Logger.Log("OnRewardedVideoReceivedRewardEvent");
             m_adUnitCallbacksMapping[adUnitId]?.RewardedCallback?.Invoke();
