@@ -672,11 +672,11 @@ namespace Briralix.Ixvatec
                     premiumImage.enabled = premium && !videoPremium;
                 }
             }
-            foreach (var premiumImage in _videoImages)
+            foreach (var videoImage in _videoImages)
             {
-                if (premiumImage != null)
+                if (videoImage != null)
                 {
-                    premiumImage.enabled = premium && videoPremium;
+                    videoImage.enabled = premium && videoPremium;
                 }
             }
 
