@@ -284,8 +284,7 @@ namespace Briralix.Ixvatec
                         if (textureBytes == null || textureBytes.Length == 0)
                         {
                             _loadingTexture = true;
-                            var success = false;
-                            success = LoadUserScreenshot(_instance._previewQuality);
+                            var success = LoadUserScreenshot(_instance._previewQuality);
                             if (!success)
                             {
                                 if (!string.IsNullOrEmpty(_imageItem.Value.GetScreenshot(_instance._previewQuality)))
