@@ -92,16 +92,16 @@ namespace Briralix.Ixvatec
             {
                 foreach (var item in items)
                 {
-                    var i = CreateItem(item);
+                    var listItem = CreateItem(item);
 
-                    if (i != null)
+                    if (listItem != null)
                     {
-                        _items.Add(item.Key, i);
+                        _items.Add(item.Key, listItem);
                     }
 
                     if (_firstInititalize)
                     {
-                        i.gameObject.SetActive(true);
+                        listItem.gameObject.SetActive(true);
                     }
                 }
 
@@ -126,10 +126,10 @@ namespace Briralix.Ixvatec
 
         protected virtual T CreateItem(KeyValuePair<string, U> item)
         {
-            var i = Instantiate(_baseItem, _content);
-            i.SetItem(_listType, item);
+            var listItem = Instantiate(_baseItem, _content);
+            listItem.SetItem(_listType, item);
 
-            return i;
+            return listItem;
         }
 
         protected virtual void OnEnable()
