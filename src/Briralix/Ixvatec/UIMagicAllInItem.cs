@@ -15,7 +15,7 @@ namespace Briralix.Ixvatec
         private bool _showProgressDialog;
         private bool _deactivate;
         private LayerSymbolItem _oldSymbolItem;
-        private int _canShow;
+        private int _coveringViews;
         private Coroutine _openDialogWaitCoroutine;
 
         protected override void Awake()
@@ -182,7 +182,7 @@ namespace Briralix.Ixvatec
                 {
                     _deactivate = true;
                     _rectTransform.sizeDelta = Vector3.zero;
-                    _canShow = 0;
+                    _coveringViews = 0;
                 }
             }
         }
@@ -235,29 +235,29 @@ namespace Briralix.Ixvatec
         {
             if (signal.Show)
             {
-                _canShow++;
+                _coveringViews++;
             }
             else
             {
-                _canShow--;
+                _coveringViews--;
             }
         }
 
         private void OnSharingZoomin()
         {
-            _canShow++;
+            _coveringViews++;
         }
         
         private void OnSharingZoomoutFinished()
         {
-            _canShow--;
+            _coveringViews--;
         }
 
         private IEnumerator OpenDialogWaitCoroutine()
         {
             yield return new WaitForSeconds(1f);
             
-            yield return new WaitUntil(() => _canShow == 0);
+            yield return new WaitUntil(() => _coveringViews == 0);
 
             if (!_iapManager.HasSubscription())
             {
