@@ -284,8 +284,7 @@ namespace Briralix.Ixvatec
                         if (textureBytes == null || textureBytes.Length == 0)
                         {
                             _loadingTexture = true;
-                            var success = false;
-                            success = LoadUserScreenshot(_instance._previewQuality);
+                            var success = LoadUserScreenshot(_instance._previewQuality);
                             if (!success)
                             {
                                 if (!string.IsNullOrEmpty(_imageItem.Value.GetScreenshot(_instance._previewQuality)))
@@ -672,11 +671,11 @@ namespace Briralix.Ixvatec
                     premiumImage.enabled = premium && !videoPremium;
                 }
             }
-            foreach (var premiumImage in _videoImages)
+            foreach (var videoImage in _videoImages)
             {
-                if (premiumImage != null)
+                if (videoImage != null)
                 {
-                    premiumImage.enabled = premium && videoPremium;
+                    videoImage.enabled = premium && videoPremium;
                 }
             }
 
