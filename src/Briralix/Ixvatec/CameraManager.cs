@@ -17,10 +17,10 @@ namespace Briralix.Ixvatec
 
 		private void Awake()
 		{
-			this._signalBus.Subscribe<OnSharingZoominSignal>(new Action(this.PreviewActivate));
-			this._signalBus.Subscribe<OnSharingZoomoutSignal>(new Action(this.PreviewDeactivate));
-			this._signalBus.Subscribe<CompleteImageSignal>(new Action(this.CompleteImage));
-			this._signalBus.Subscribe<ContinueColoringImageSignal>(new Action<ContinueColoringImageSignal>(this.ContinueColoringImage));
+			this._signalBus.Subscribe<OnSharingZoominSignal>(this.PreviewActivate);
+			this._signalBus.Subscribe<OnSharingZoomoutSignal>(this.PreviewDeactivate);
+			this._signalBus.Subscribe<CompleteImageSignal>(this.CompleteImage);
+			this._signalBus.Subscribe<ContinueColoringImageSignal>(this.ContinueColoringImage);
 			float a = Mathf.Lerp(this._verticalCoef, this._verticalCoefTable, (float)Screen.width / (float)Screen.height);
 			a -= 0.03f;
 			Vector3 vector = this._camera.ScreenToWorldPoint(new Vector2(0f, (float)Screen.height * a));
