@@ -21,7 +21,7 @@ namespace Briralix.Ixvatec
 			this._signalBus.Subscribe<OnSharingZoomoutSignal>(this.PreviewDeactivate);
 			this._signalBus.Subscribe<CompleteImageSignal>(this.CompleteImage);
 			this._signalBus.Subscribe<ContinueColoringImageSignal>(this.ContinueColoringImage);
-			float a = Mathf.Lerp(this._verticalCoef, this._verticalCoefTable, (float)Screen.width / (float)Screen.height);
+			float a = Mathf.Lerp(this._verticalCoef, this._verticalCoefTable, (float)Screen.width / Screen.height);
 			a -= 0.03f;
 			Vector3 vector = this._camera.ScreenToWorldPoint(new Vector2(0f, (float)Screen.height * a));
 			this._previewPosition = new Vector2(0f, -vector.y);
@@ -41,7 +41,7 @@ namespace Briralix.Ixvatec
 
 		public float GetScaleCoef()
 		{
-			float num = (float)Screen.width / (float)Screen.height;
+			float num = (float)Screen.width / Screen.height;
 			return this.horizontalResolution / num / this.t;
 		}
 
