@@ -21,10 +21,10 @@ namespace Briralix.Ixvatec
 			this._signalBus.Subscribe<OnSharingZoomoutSignal>(this.PreviewDeactivate);
 			this._signalBus.Subscribe<CompleteImageSignal>(this.CompleteImage);
 			this._signalBus.Subscribe<ContinueColoringImageSignal>(this.ContinueColoringImage);
-			float a = Mathf.Lerp(this._verticalCoef, this._verticalCoefTable, (float)Screen.width / Screen.height);
-			a -= 0.03f;
-			Vector3 vector = this._camera.ScreenToWorldPoint(new Vector2(0f, (float)Screen.height * a));
-			this._previewPosition = new Vector2(0f, -vector.y);
+			float heightRatio = Mathf.Lerp(this._verticalCoef, this._verticalCoefTable, (float)Screen.width / Screen.height);
+			heightRatio -= 0.03f;
+			Vector3 worldPoint = this._camera.ScreenToWorldPoint(new Vector2(0f, (float)Screen.height * heightRatio));
+			this._previewPosition = new Vector2(0f, -worldPoint.y);
 		}
 
 		private void CompleteImage()
@@ -41,8 +41,8 @@ namespace Briralix.Ixvatec
 
 		public float GetScaleCoef()
 		{
-			float num = (float)Screen.width / Screen.height;
-			return this.horizontalResolution / num / this.t;
+			float aspectRatio = (float)Screen.width / Screen.height;
+			return this.horizontalResolution / aspectRatio / this.t;
 		}
 
 		private void PreviewActivate()
@@ -164,11 +164,11 @@ namespace Briralix.Ixvatec
 			}
 			Vector3 startPosition = this._camera.transform.position;
 			Vector3 finishPosition = new Vector3(finishValue.x, finishValue.y, startPosition.z);
-			this._reviewTranslateZ = 0f;
-			while (this._reviewTranslateZ < 1f)
+			this._previewTranslateProgress = 0f;
+			while (this._previewTranslateProgress < 1f)
 			{
-				this._reviewTranslateZ += Time.deltaTime * speed;
-				this._camera.transform.position = Vector3.Lerp(startPosition, finishPosition, this._reviewTranslateZ);
+				this._previewTranslateProgress += Time.deltaTime * speed;
+				this._camera.transform.position = Vector3.Lerp(startPosition, finishPosition, this._previewTranslateProgress);
 				yield return null;
 			}
 			this._currentTranslateCoroutine = null;
@@ -222,6 +222,6 @@ namespace Briralix.Ixvatec
 
 		private float _previewZoomZ;
 
-		private float _reviewTranslateZ;
+		private float _previewTranslateProgress;
 	}
 }
