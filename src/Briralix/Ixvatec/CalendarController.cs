@@ -224,53 +224,53 @@ namespace Briralix.Ixvatec
         {
             bool isComplete = true;
             PrepareMonthImages();
-            int totalTotalActiveAndFinishedDateAmount = _totalDateNum;
+            int usedCellCount = _totalDateNum;
             DateTime startDate = _dateTime.AddDays(-(_dateTime.Day - 1));
-            int indexInFilter = (int)startDate.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
-            if (indexInFilter < 0)
+            int firstDayIndex = (int)startDate.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
+            if (firstDayIndex < 0)
             {
-                indexInFilter += 7;
+                firstDayIndex += 7;
             }
 
-            int monthAmount = 1;
+            int dayOfMonth = 1;
             for (int i = 0; i < _totalDateNum; i++)
             {
                 _dateItems[i].gameObject.SetActive(true);
-                if (i >= indexInFilter)
+                if (i >= firstDayIndex)
                 {
-                    var itemDate = startDate.AddDays(monthAmount - 1);
+                    var itemDate = startDate.AddDays(dayOfMonth - 1);
                     _dateItems[i].SetActive(true);
                     if (itemDate.Month == startDate.Month)
                     {
-                        if (monthImages[monthAmount] == null)
+                        if (monthImages[dayOfMonth] == null)
                         {
-                            _dateItems[i].SetData(monthAmount, CalendarDateItem.States.unavailable);
+                            _dateItems[i].SetData(dayOfMonth, CalendarDateItem.States.unavailable);
                         }
-                        else if (monthImages[monthAmount].Premium)
+                        else if (monthImages[dayOfMonth].Premium)
                         {
-                            _dateItems[i].SetData(monthImages[monthAmount].DailyDate, CalendarDateItem.States.locked);
+                            _dateItems[i].SetData(monthImages[dayOfMonth].DailyDate, CalendarDateItem.States.locked);
                         }
-                        else if (_runtimeGameConfig.IsImageCompleted(monthImages[monthAmount].Key))
+                        else if (_runtimeGameConfig.IsImageCompleted(monthImages[dayOfMonth].Key))
                         {
-                            _dateItems[i].SetData(monthImages[monthAmount].DailyDate, CalendarDateItem.States.finished);
+                            _dateItems[i].SetData(monthImages[dayOfMonth].DailyDate, CalendarDateItem.States.finished);
                         }
-                        else if (_runtimeGameConfig.IsImageInprogress(monthImages[monthAmount].Key))
+                        else if (_runtimeGameConfig.IsImageInprogress(monthImages[dayOfMonth].Key))
                         {
-                            _dateItems[i].SetData(monthImages[monthAmount].DailyDate, CalendarDateItem.States.started);
+                            _dateItems[i].SetData(monthImages[dayOfMonth].DailyDate, CalendarDateItem.States.started);
                             isComplete = false;
                         }
                         else
                         {
-                            _dateItems[i].SetData(monthImages[monthAmount].DailyDate, CalendarDateItem.States.unlocked);
+                            _dateItems[i].SetData(monthImages[dayOfMonth].DailyDate, CalendarDateItem.States.unlocked);
                             isComplete = false;
                         }
 
-                        monthAmount++;
+                        dayOfMonth++;
                     }
                     else
                     {
                         _dateItems[i].gameObject.SetActive(false);
-                        totalTotalActiveAndFinishedDateAmount--;
+                        usedCellCount--;
                     }
                 }
                 else
@@ -281,7 +281,7 @@ namespace Briralix.Ixvatec
 
             monthBG.color = isComplete ? completeMonthColor : incompleteMonthColor;
 
-            UpdateSize(Mathf.CeilToInt((float)totalTotalActiveAndFinishedDateAmount / 7f));
+            UpdateSize(Mathf.CeilToInt((float)usedCellCount / 7f));
 
             if (_yearNumText != null)
             {
