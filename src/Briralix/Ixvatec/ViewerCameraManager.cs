@@ -63,7 +63,7 @@ namespace Briralix.Ixvatec
 		private float _distance;
 		private float _newDistance;
 		private float _speedMooving;
-		private Vector3 _lastMouseWordPosition = Vector3.zero;
+		private Vector3 _lastMouseWorldPosition = Vector3.zero;
 		private float _doubleTapZoomValue;
 		private float _doubleTapZoomCoef;
 		private Touch _touch0, _touch1;
@@ -150,16 +150,16 @@ namespace Briralix.Ixvatec
 
 					if (_doubleTapZoomValue > 0f)
 					{
-						var zoomType = _doubleTapZoomCoef > _doubleTapZoomValue;
+						var zoomIn = _doubleTapZoomCoef > _doubleTapZoomValue;
 						_cameraManager.OnZooming(
-							zoomType,
+							zoomIn,
 							_doubleTapZoomValue,
 							-1f,
 							Mathf.Abs(_doubleTapZoomValue - _doubleTapZoomCoef)
 						);
 
 						_cameraManager.OnTranslate(
-							zoomType,
+							zoomIn,
 							_newPosition,
 							-1f
 						);
@@ -299,9 +299,9 @@ namespace Briralix.Ixvatec
 							_newDistance = Vector2.Distance(_newZoomPositions[0], _newZoomPositions[1]);
 
 
-							_lastMouseWordPosition = _camera.ScreenToWorldPoint(_mousePos);
+							_lastMouseWorldPosition = _camera.ScreenToWorldPoint(_mousePos);
 							ZoomCamera(_newDistance - _oldDistance, _cameraOrthoZoomSpeed * ZoomCoef);
-							PanCameraToPos(_lastMouseWordPosition - _camera.ScreenToWorldPoint(_mousePos));
+							PanCameraToPos(_lastMouseWorldPosition - _camera.ScreenToWorldPoint(_mousePos));
 
 							_lastZoomPositions = _newZoomPositions;
 							_oldDistance = _newDistance;
@@ -386,9 +386,9 @@ namespace Briralix.Ixvatec
 			float mouseScrollWheelAxis = Input.GetAxis("Mouse ScrollWheel");
 			if (Mathf.Abs(mouseScrollWheelAxis) > 0.001f)
 			{
-				_lastMouseWordPosition = _camera.ScreenToWorldPoint(_mousePos);
+				_lastMouseWorldPosition = _camera.ScreenToWorldPoint(_mousePos);
 				ZoomCamera(mouseScrollWheelAxis, _cameraOrthoZoomSpeedMouse);
-				PanCameraToPos(_lastMouseWordPosition - _camera.ScreenToWorldPoint(_mousePos));
+				PanCameraToPos(_lastMouseWorldPosition - _camera.ScreenToWorldPoint(_mousePos));
 			}
 		}
 
