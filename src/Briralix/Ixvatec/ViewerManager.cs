@@ -131,19 +131,19 @@ namespace Briralix.Ixvatec
 
             _actionItems = new List<LayerImageItem>(_assetImage.GetImageElements().Count);
 
-            var colCount = _actionItems.Capacity / 10;
-            if (colCount < 3)
+            var colliderBufferSize = _actionItems.Capacity / 10;
+            if (colliderBufferSize < 3)
             {
-                colCount = 3;
+                colliderBufferSize = 3;
             }
 
             if (!_assetImage.UsePhysics2D)
             {
-                _colliders3D = new Collider[colCount];
+                _colliders3D = new Collider[colliderBufferSize];
             }
             else
             {
-                _colliders2D = new Collider2D[colCount];
+                _colliders2D = new Collider2D[colliderBufferSize];
             }
 
             callback();
