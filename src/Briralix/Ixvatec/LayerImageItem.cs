@@ -508,7 +508,7 @@ namespace Briralix.Ixvatec
                     var size = _meshFilter.sharedMesh.bounds.size;
                         
                     float dMax = Mathf.Max(size.x, size.y);
-                    float s = dMax / _gameConfig.AddvanceHiddingSpeed;
+                    float radiusSpeed = dMax / _gameConfig.AddvanceHiddingSpeed;
                         
                     createHiddenMaterial.SetColor("_Color", Color.clear);
                     createHiddenMaterial.SetVector("_ClickPos", position);
@@ -518,7 +518,7 @@ namespace Briralix.Ixvatec
                     while (value < dMax)
                     {
                         createHiddenMaterial.SetFloat("_Radius", value);
-                        value += Time.deltaTime * s;
+                        value += Time.deltaTime * radiusSpeed;
                         yield return null;
                     }
 
