@@ -940,12 +940,12 @@ namespace Briralix.Ixvatec
             UseImageResultMask(mask, image => { _signalBus.Fire(new UseSymbolSignal(_generateSymbols.First(s => s.Key == image.Key), false)); });
         }
 
-        private void UseImageResultMask(ICollection<int> boolArray, Action<LayerImageItem> callback)
+        private void UseImageResultMask(ICollection<int> mask, Action<LayerImageItem> callback)
         {
             var symbols = new List<string>();
             for (var i = 0; i < _images.Count; i++)
             {
-                if (boolArray.Contains(i))
+                if (mask.Contains(i))
                 {
                     callback(_images[i]);
                 }
