@@ -45,7 +45,7 @@ namespace Briralix.Ixvatec
         [Inject] private readonly RuntimeGameConfig _runtimeGameConfig;
         [Inject] private readonly CoroutineManager _coroutineManager;
         [Inject] private readonly FileManager _fileManager;
-        [InjectOptional] private readonly ViewerCameraManager _pithZoom;
+        [InjectOptional] private readonly ViewerCameraManager _pinchZoom;
         [InjectOptional] private readonly ScreenshotCamera _screenshotCamera;
         [InjectOptional] private readonly ScreenCaptureManager _screenCaptureManager;
         [InjectOptional] private readonly TutorialManager _tutorialManager;
@@ -426,7 +426,7 @@ namespace Briralix.Ixvatec
             _signalBus.Fire(new CameraZoomSignal(1f, true));
             var result = _screenCaptureManager.OnScreenCaptureFromCamera(_gameConfig.UserScreenshotsResolution,
                 TextureFormat.RGB24, _screenshotCamera.Camera);
-            _signalBus.Fire(new CameraZoomSignal(_pithZoom.ZoomCoef, true));
+            _signalBus.Fire(new CameraZoomSignal(_pinchZoom.ZoomCoef, true));
             result.Apply();
             SetTexture();
             return result;
