@@ -297,9 +297,9 @@ namespace Briralix.Ixvatec
             LayoutRebuilder.MarkLayoutForRebuild(_gridRect);
         }
 
-        private static void SetObjectStatus(Component button, bool status)
+        private static void SetObjectStatus(Component component, bool status)
         {
-            button.gameObject.SetActive(status);
+            component.gameObject.SetActive(status);
         }
 
         private void OnSelectionChangeEndEvent(int page)
@@ -492,8 +492,8 @@ namespace Briralix.Ixvatec
             {
                 skipPremium = true;
             }
-            var image = GetNextImage(RuntimeGameConfig.ImageItemKey, skipPremium, skipBonus);
-            _nextLuckImageId = image;
+            var nextImageId = GetNextImage(RuntimeGameConfig.ImageItemKey, skipPremium, skipBonus);
+            _nextLuckImageId = nextImageId;
             if (_nextImages[0] == null && _nextImages[1] == null)
             {
                 _nextImages[0] = GetRightNextImage(RuntimeGameConfig.ImageItemKey, false, null, skipPremium, skipBonus);
@@ -519,7 +519,7 @@ namespace Briralix.Ixvatec
                     _rightNextItem.SetItem(GameEnums.ImageListMode.Popular, new KeyValuePair<string, ImageModel>(_nextImages[1].Key, _nextImages[1]));
                 }
             }
-            return !string.IsNullOrEmpty(image);
+            return !string.IsNullOrEmpty(nextImageId);
         }
 
         private ImageModel GetRightNextImage(string imageKey, bool hardPriority, ImageModel leftImage, bool skipPremium, bool skipBonus)
@@ -633,16 +633,16 @@ namespace Briralix.Ixvatec
                 if (curCategory >= 0)
                 {
                     var startCat = curCategory == 0;
-                    var id = order.IndexOf(imageKey);
-                    var startIm = id == 0;
+                    var index = order.IndexOf(imageKey);
+                    var startIm = index == 0;
                     do
                     {
                         if (_runtimeGameConfig.ProgressImagesGlobal.Images != null)
                         {
                             while (true)
                             {
-                                id++;
-                                if (id >= order.Count)
+                                index++;
+                                if (index >= order.Count)
                                 {
                                     if (startIm)
                                     {
@@ -655,7 +655,7 @@ namespace Briralix.Ixvatec
                                             }
                                             curCategory = 0;
                                             startCat = true;
-                                            id = 0;
+                                            index = 0;
                                             var elementAt = categories.ElementAt(curCategory);
                                             if (elementAt.Value != null)
                                             {
@@ -669,7 +669,7 @@ namespace Briralix.Ixvatec
                                         }
                                         else
                                         {
-                                            id = 0;
+                                            index = 0;
                                             var elementAt = categories.ElementAt(curCategory);
                                             if (elementAt.Value != null)
                                             {
@@ -684,19 +684,19 @@ namespace Briralix.Ixvatec
                                     }
                                     else
                                     {
-                                        id = 0;
+                                        index = 0;
                                         startIm = true;
                                     }
                                 }
 
-                                var opennedImageId = order[id];
+                                var opennedImageId = order[index];
                                 ImageModel model = null;
-                                if (id < order.Count)
+                                if (index < order.Count)
                                 {
                                     model = _runtimeGameConfig.Images.GetImage(opennedImageId);
                                 }
 
-                                if (id < order.Count && !string.IsNullOrEmpty(opennedImageId) && model != null
+                                if (index < order.Count && !string.IsNullOrEmpty(opennedImageId) && model != null
                                                      && !_runtimeGameConfig.IsImageWorkedOn(opennedImageId)
                                                      && (!skipPremium || !_runtimeGameConfig.IsPremium(model))
                                                      && (!skipBonus || _runtimeGameConfig.IsUnlockedImage(opennedImageId)))
@@ -705,8 +705,8 @@ namespace Briralix.Ixvatec
                                 }
                             }
                         }
-                    } while (id >= order.Count);
-                    return order[id];
+                    } while (index >= order.Count);
+                    return order[index];
                 }
             }
             return string.Empty;
@@ -1167,8 +1167,8 @@ namespace Briralix.Ixvatec
             sharingWords = ILocalizationWrapper.ReplaceRemoteConfigValues(sharingWords);
             try
             {
-                var pngBytes = GetJpgBytes();
-                SaveImage(ref pngBytes, fullPath =>
+                var jpgBytes = GetJpgBytes();
+                SaveImage(ref jpgBytes, fullPath =>
                 {
                     UniClipboard.SetText(_gameConfig.GetRemoteConfigValue(GameEnums.RemoteConfigs.hashtag_url, ""));
                     NativeShare.Share(sharingWords, fullPath, null, LocalizationManager.GetValue(LocalizationKey.sharing_subject), "image/jpeg", true, "Select sharing app");
