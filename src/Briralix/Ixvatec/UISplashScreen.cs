@@ -213,7 +213,7 @@ namespace Briralix.Ixvatec
                 _viewerSplashScreen._loadingPositionTweener.Play();
                 _viewerSplashScreen._loadingBackgroundTweener.Reset();
 
-                _globalCoroutineManager.StartCoroutine(WaitingTweensCoroutine(new Action(callback)));
+                _globalCoroutineManager.StartCoroutine(WaitingTweensCoroutine(callback));
             }
         }
         

@@ -394,8 +394,7 @@ namespace Briralix.Ixvatec
                             workedImagesValue = remoteConfigArray[0];
                             firstTime = true;
                         }
-                        var workedImagesCount = workedImagesValue;
-                        if (_runtimeGameConfig.CompletedImages.Count >= workedImagesCount)
+                        if (_runtimeGameConfig.CompletedImages.Count >= workedImagesValue)
                         {
                             if (remoteConfigArray[0] == 0 || !TutorialManager.Activate)
                             {
