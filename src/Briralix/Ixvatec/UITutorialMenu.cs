@@ -28,7 +28,7 @@ namespace Briralix.Ixvatec
 
 
 
-        private UITutorialItem _activateTutorialItem;
+        private UITutorialItem _activeTutorialItem;
 
         public void Initialize()
         {
@@ -45,8 +45,8 @@ namespace Briralix.Ixvatec
             {
                 GetComponent<SetCanvasBounds>().Initialize();
             }
-            _activateTutorialItem = _tutorialItem;
-            _activateTutorialItem.gameObject.SetActive(true);
+            _activeTutorialItem = _tutorialItem;
+            _activeTutorialItem.gameObject.SetActive(true);
         }
 
         private void Awake()
@@ -56,7 +56,7 @@ namespace Briralix.Ixvatec
 
         public void NextAction(int step)
         {
-            var isEnd = _activateTutorialItem.NextAction(step);
+            var isEnd = _activeTutorialItem.NextAction(step);
             if (isEnd)
             {
                 _backButton.gameObject.SetActive(false);

@@ -128,7 +128,7 @@ namespace Briralix.Ixvatec
             }
         }
 
-        private void OnProgressImage(ProgressImageSignal itemsSignal)
+        private void OnProgressImage(ProgressImageSignal signal)
         {
             if (!_runtimeGameConfig.Settings.GreenMode)
             {
@@ -138,11 +138,11 @@ namespace Briralix.Ixvatec
                 }
 
                 _progressCoroutine =
-                    _coroutineManager.StartCoroutine(OnProgressSetCoroutine(itemsSignal.Progress, 0.25f));
+                    _coroutineManager.StartCoroutine(OnProgressSetCoroutine(signal.Progress, 0.25f));
             }
             else
             {
-                _progressSlider.value = itemsSignal.Progress;
+                _progressSlider.value = signal.Progress;
             }
         }
 

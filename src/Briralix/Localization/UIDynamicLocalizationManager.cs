@@ -7,11 +7,11 @@ namespace Briralix.Localization
     {
         private LocalizationModel _localization;
 
-        public void SetLocalization(Dictionary<string, Dictionary<string, string>> dict)
+        public void SetLocalization(Dictionary<string, Dictionary<string, string>> localization)
         {
             _localization = new LocalizationModel()
             {
-                Localization = dict,
+                Localization = localization,
             };
         }
 
