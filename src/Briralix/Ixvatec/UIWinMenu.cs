@@ -45,7 +45,7 @@ namespace Briralix.Ixvatec
         [Inject] private readonly RuntimeGameConfig _runtimeGameConfig;
         [Inject] private readonly CoroutineManager _coroutineManager;
         [Inject] private readonly FileManager _fileManager;
-        [InjectOptional] private readonly ViewerCameraManager _pithZoom;
+        [InjectOptional] private readonly ViewerCameraManager _pinchZoom;
         [InjectOptional] private readonly ScreenshotCamera _screenshotCamera;
         [InjectOptional] private readonly ScreenCaptureManager _screenCaptureManager;
         [InjectOptional] private readonly TutorialManager _tutorialManager;
@@ -297,9 +297,9 @@ namespace Briralix.Ixvatec
             LayoutRebuilder.MarkLayoutForRebuild(_gridRect);
         }
 
-        private static void SetObjectStatus(Component button, bool status)
+        private static void SetObjectStatus(Component component, bool status)
         {
-            button.gameObject.SetActive(status);
+            component.gameObject.SetActive(status);
         }
 
         private void OnSelectionChangeEndEvent(int page)
@@ -394,8 +394,7 @@ namespace Briralix.Ixvatec
                             workedImagesValue = remoteConfigArray[0];
                             firstTime = true;
                         }
-                        var workedImagesCount = workedImagesValue;
-                        if (_runtimeGameConfig.CompletedImages.Count >= workedImagesCount)
+                        if (_runtimeGameConfig.CompletedImages.Count >= workedImagesValue)
                         {
                             if (remoteConfigArray[0] == 0 || !TutorialManager.Activate)
                             {
@@ -426,7 +425,7 @@ namespace Briralix.Ixvatec
             _signalBus.Fire(new CameraZoomSignal(1f, true));
             var result = _screenCaptureManager.OnScreenCaptureFromCamera(_gameConfig.UserScreenshotsResolution,
                 TextureFormat.RGB24, _screenshotCamera.Camera);
-            _signalBus.Fire(new CameraZoomSignal(_pithZoom.ZoomCoef, true));
+            _signalBus.Fire(new CameraZoomSignal(_pinchZoom.ZoomCoef, true));
             result.Apply();
             SetTexture();
             return result;
@@ -492,8 +491,8 @@ namespace Briralix.Ixvatec
             {
                 skipPremium = true;
             }
-            var image = GetNextImage(RuntimeGameConfig.ImageItemKey, skipPremium, skipBonus);
-            _nextLuckImageId = image;
+            var nextImageId = GetNextImage(RuntimeGameConfig.ImageItemKey, skipPremium, skipBonus);
+            _nextLuckImageId = nextImageId;
             if (_nextImages[0] == null && _nextImages[1] == null)
             {
                 _nextImages[0] = GetRightNextImage(RuntimeGameConfig.ImageItemKey, false, null, skipPremium, skipBonus);
@@ -519,7 +518,7 @@ namespace Briralix.Ixvatec
                     _rightNextItem.SetItem(GameEnums.ImageListMode.Popular, new KeyValuePair<string, ImageModel>(_nextImages[1].Key, _nextImages[1]));
                 }
             }
-            return !string.IsNullOrEmpty(image);
+            return !string.IsNullOrEmpty(nextImageId);
         }
 
         private ImageModel GetRightNextImage(string imageKey, bool hardPriority, ImageModel leftImage, bool skipPremium, bool skipBonus)
@@ -633,16 +632,16 @@ namespace Briralix.Ixvatec
                 if (curCategory >= 0)
                 {
                     var startCat = curCategory == 0;
-                    var id = order.IndexOf(imageKey);
-                    var startIm = id == 0;
+                    var index = order.IndexOf(imageKey);
+                    var startIm = index == 0;
                     do
                     {
                         if (_runtimeGameConfig.ProgressImagesGlobal.Images != null)
                         {
                             while (true)
                             {
-                                id++;
-                                if (id >= order.Count)
+                                index++;
+                                if (index >= order.Count)
                                 {
                                     if (startIm)
                                     {
@@ -655,7 +654,7 @@ namespace Briralix.Ixvatec
                                             }
                                             curCategory = 0;
                                             startCat = true;
-                                            id = 0;
+                                            index = 0;
                                             var elementAt = categories.ElementAt(curCategory);
                                             if (elementAt.Value != null)
                                             {
@@ -669,7 +668,7 @@ namespace Briralix.Ixvatec
                                         }
                                         else
                                         {
-                                            id = 0;
+                                            index = 0;
                                             var elementAt = categories.ElementAt(curCategory);
                                             if (elementAt.Value != null)
                                             {
@@ -684,19 +683,19 @@ namespace Briralix.Ixvatec
                                     }
                                     else
                                     {
-                                        id = 0;
+                                        index = 0;
                                         startIm = true;
                                     }
                                 }
 
-                                var opennedImageId = order[id];
+                                var opennedImageId = order[index];
                                 ImageModel model = null;
-                                if (id < order.Count)
+                                if (index < order.Count)
                                 {
                                     model = _runtimeGameConfig.Images.GetImage(opennedImageId);
                                 }
 
-                                if (id < order.Count && !string.IsNullOrEmpty(opennedImageId) && model != null
+                                if (index < order.Count && !string.IsNullOrEmpty(opennedImageId) && model != null
                                                      && !_runtimeGameConfig.IsImageWorkedOn(opennedImageId)
                                                      && (!skipPremium || !_runtimeGameConfig.IsPremium(model))
                                                      && (!skipBonus || _runtimeGameConfig.IsUnlockedImage(opennedImageId)))
@@ -705,8 +704,8 @@ namespace Briralix.Ixvatec
                                 }
                             }
                         }
-                    } while (id >= order.Count);
-                    return order[id];
+                    } while (index >= order.Count);
+                    return order[index];
                 }
             }
             return string.Empty;
@@ -1167,8 +1166,8 @@ namespace Briralix.Ixvatec
             sharingWords = ILocalizationWrapper.ReplaceRemoteConfigValues(sharingWords);
             try
             {
-                var pngBytes = GetJpgBytes();
-                SaveImage(ref pngBytes, fullPath =>
+                var jpgBytes = GetJpgBytes();
+                SaveImage(ref jpgBytes, fullPath =>
                 {
                     UniClipboard.SetText(_gameConfig.GetRemoteConfigValue(GameEnums.RemoteConfigs.hashtag_url, ""));
                     NativeShare.Share(sharingWords, fullPath, null, LocalizationManager.GetValue(LocalizationKey.sharing_subject), "image/jpeg", true, "Select sharing app");
