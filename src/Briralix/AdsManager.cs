@@ -756,10 +756,10 @@ namespace Briralix
 		private void onFirstBannerLoaded(float timeFromSdkInit)
 		{
 			DebugManager.LogFormat("onFirstBannedLoaded: {0}", timeFromSdkInit);
-			AddCallbackAction(() => OnFirstBannedLoaded(timeFromSdkInit));
+			AddCallbackAction(() => OnFirstBannerLoaded(timeFromSdkInit));
 		}
 
-		private void OnFirstBannedLoaded(float timeFromSdkInit)
+		private void OnFirstBannerLoaded(float timeFromSdkInit)
 		{
 			AnalyticsManager.LogFirstBannerLoaded(timeFromSdkInit);
 		}
@@ -767,10 +767,10 @@ namespace Briralix
 		private void onFirstBannerShown(float timeFromSdkInit)
 		{
 			DebugManager.LogFormat("onFirstBannedShown: {0}", timeFromSdkInit);
-			AddCallbackAction(() => OnFirstBannedShown(timeFromSdkInit));
+			AddCallbackAction(() => OnFirstBannerShown(timeFromSdkInit));
 		}
 
-		private void OnFirstBannedShown(float timeFromSdkInit)
+		private void OnFirstBannerShown(float timeFromSdkInit)
 		{
 			AnalyticsManager.LogFirstBannerShown(timeFromSdkInit);
 		}
