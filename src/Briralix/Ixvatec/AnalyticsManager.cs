@@ -826,7 +826,7 @@ namespace Briralix.Ixvatec
         {
             LogEvent("music_open");
         }
-        public static void PlayMusic(string musicId)
+        public static void LogPlayMusic(string musicId)
         {
             var parameters = new Dictionary<string, object>();
             parameters["music_id"] = musicId;

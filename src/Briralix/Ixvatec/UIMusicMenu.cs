@@ -101,7 +101,7 @@ namespace Briralix.Ixvatec
                 _clip = clip;
                 RuntimeGameConfig.MusicItemKey = key;
                 _audioManager.PlayAudio(clip);
-                AnalyticsManager.PlayMusic(key);
+                AnalyticsManager.LogPlayMusic(key);
             });
         }
 
