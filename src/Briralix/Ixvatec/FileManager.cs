@@ -340,7 +340,7 @@ namespace Briralix.Ixvatec
             bool signFile, bool invert,
             Action<string> callback)
         {
-            byte[] array = null;
+            byte[] fileBytes = null;
 
             if (bytes != null && bytes.Length > 0)
             {
@@ -357,13 +357,13 @@ namespace Briralix.Ixvatec
                         {
                             if (signFile)
                             {
-                                var newArray = new byte[encoded.Length + GameConstants.LodePngSignature.Length];
-                                encoded.CopyTo(newArray, GameConstants.LodePngSignature.Length);
-                                GameConstants.LodePngSignature.CopyTo(newArray, 0);
-                                encoded = newArray;
+                                var signedBytes = new byte[encoded.Length + GameConstants.LodePngSignature.Length];
+                                encoded.CopyTo(signedBytes, GameConstants.LodePngSignature.Length);
+                                GameConstants.LodePngSignature.CopyTo(signedBytes, 0);
+                                encoded = signedBytes;
                             }
 
-                            array = encoded;
+                            fileBytes = encoded;
                         }
                         else if (encoded != null)
                         {
@@ -385,9 +385,9 @@ namespace Briralix.Ixvatec
 
                 yield return new WaitUntil(() => task.IsFaulted || task.IsCompleted);
 
-                if (array != null && array.Length > _gameConfig.ScreenshotMiniSize)
+                if (fileBytes != null && fileBytes.Length > _gameConfig.ScreenshotMiniSize)
                 {
-                    _globalCoroutineManager.StartCoroutine(SaveScreenshotCoroutine(fileName, array, callback));
+                    _globalCoroutineManager.StartCoroutine(SaveScreenshotCoroutine(fileName, fileBytes, callback));
                     yield break;
                 }
             }
