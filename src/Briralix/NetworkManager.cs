@@ -32,13 +32,13 @@ namespace Briralix
 			byte[] result = null;
 			yield return NetworkManager.GetRequestCoroutine(url, delegate(DownloadHandler downloadHandler, Dictionary<string, string> headers)
 			{
-				bool d = false;
+				bool hasCharset = false;
 				string contentTypeString = string.Empty;
 				if (headers.TryGetValue("Content-Type", out contentTypeString) && contentTypeString.ToLower().Contains("charset"))
 				{
-					d = true;
+					hasCharset = true;
 				}
-				if (!d)
+				if (!hasCharset)
 				{
 					result = downloadHandler.data;
 					return;
