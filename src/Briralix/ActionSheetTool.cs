@@ -16,9 +16,9 @@ namespace Briralix
         {
             if (s_instance == null)
             {
-                var o = new GameObject("ActionSheetTool");
-                DontDestroyOnLoad(o);
-                s_instance = o.AddComponent<ActionSheetTool>();
+                var go = new GameObject("ActionSheetTool");
+                DontDestroyOnLoad(go);
+                s_instance = go.AddComponent<ActionSheetTool>();
             }
         }
 
