@@ -586,15 +586,15 @@ namespace Briralix.Ixvatec
         private void SaveObject(GameEnums.GameConfigs path, string fileName, object obj, bool async = false)
         {
             if (obj == null) return;
-            string path2 = GetLocalPath(path, fileName);
-            if (string.IsNullOrEmpty(path2)) return;
+            string localPath = GetLocalPath(path, fileName);
+            if (string.IsNullOrEmpty(localPath)) return;
             if (async)
             {
-                SaveObjectAsync(path2, obj);
+                SaveObjectAsync(localPath, obj);
             }
             else
             {
-                SaveObjectSync(path2, obj);
+                SaveObjectSync(localPath, obj);
             }
         }
 
@@ -701,15 +701,15 @@ namespace Briralix.Ixvatec
 
         public void SaveText(GameEnums.GameConfigs path, string fileName, string text, bool async = false)
         {
-            string path2 = GetLocalPath(path, fileName);
-            if (string.IsNullOrEmpty(path2)) return;
+            string localPath = GetLocalPath(path, fileName);
+            if (string.IsNullOrEmpty(localPath)) return;
             if (async)
             {
-                SaveTextAsync(path2, text);
+                SaveTextAsync(localPath, text);
             }
             else
             {
-                SaveTextSync(path2, text);
+                SaveTextSync(localPath, text);
             }
         }
 
@@ -1011,7 +1011,7 @@ namespace Briralix.Ixvatec
             where T : class
         {
             T ret = default;
-            string localPath1 = GetLocalPath(path, fileName);
+            string localPath = GetLocalPath(path, fileName);
             if (!ignoreSaved)
             {
                 int index = 0;
@@ -1019,12 +1019,12 @@ namespace Briralix.Ixvatec
                 {
                     if (index == 1)
                     {
-                        localPath1 = GetLocalPath(path, fileName, false, true);
+                        localPath = GetLocalPath(path, fileName, false, true);
                     }
 
-                    if (!string.IsNullOrEmpty(localPath1))
+                    if (!string.IsNullOrEmpty(localPath))
                     {
-                        yield return LoadFileAsync<T>(localPath1, result => { ret = result; });
+                        yield return LoadFileAsync<T>(localPath, result => { ret = result; });
 
                         if (ret != null)
                         {
@@ -1032,8 +1032,8 @@ namespace Briralix.Ixvatec
                             yield break;
                         }
 
-                        localPath1 += ".old";
-                        yield return LoadFileAsync<T>(localPath1, result => { ret = result; });
+                        localPath += ".old";
+                        yield return LoadFileAsync<T>(localPath, result => { ret = result; });
                         if (ret != null)
                         {
                             try
@@ -1054,10 +1054,10 @@ namespace Briralix.Ixvatec
                 }
             }
 
-            localPath1 = GetLocalPath(path, fileName, true);
-            localPath1 += ".json";
+            localPath = GetLocalPath(path, fileName, true);
+            localPath += ".json";
 
-            using (UnityWebRequest www = UnityWebRequest.Get(localPath1))
+            using (UnityWebRequest www = UnityWebRequest.Get(localPath))
             {
                 yield return www.SendWebRequest();
                 try
@@ -1357,19 +1357,19 @@ namespace Briralix.Ixvatec
                 imageId += ".save";
             }
 
-            string localPath1 = GetLocalPath(GameEnums.GameConfigs.progress, imageId);
+            string localPath = GetLocalPath(GameEnums.GameConfigs.progress, imageId);
 
             try
             {
-                if (File.Exists(localPath1))
+                if (File.Exists(localPath))
                 {
-                    File.Delete(localPath1);
+                    File.Delete(localPath);
                 }
 
-                localPath1 += ".old";
-                if (File.Exists(localPath1))
+                localPath += ".old";
+                if (File.Exists(localPath))
                 {
-                    File.Delete(localPath1);
+                    File.Delete(localPath);
                 }
             }
             catch (Exception e)
