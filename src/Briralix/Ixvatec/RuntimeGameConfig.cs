@@ -265,8 +265,8 @@ namespace Briralix.Ixvatec
 
                     break;
                 case GameEnums.TopBannerType.DAILY:
-                    var twitterImage = DailyImages.FirstOrDefault(i => i.Value.DailyDate == DateTime.Today);
-                    if (twitterImage.Value != null) bannerItem.LinkTo = twitterImage.Key;
+                    var todayImage = DailyImages.FirstOrDefault(i => i.Value.DailyDate == DateTime.Today);
+                    if (todayImage.Value != null) bannerItem.LinkTo = todayImage.Key;
                     if (!IsImageContains(bannerItem.LinkTo) || IsImageCompleted(bannerItem.LinkTo))
                     {
                         return false;
