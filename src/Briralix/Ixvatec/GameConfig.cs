@@ -626,8 +626,8 @@ namespace Briralix.Ixvatec
             var regex = new Regex(TIME_REG);
             if(regex.IsMatch(time))
             {
-                int h = int.Parse(regex.Match(time).Groups[1].Value);
-                result = int.Parse(regex.Match(time).Groups[2].Value) + h*60;                
+                int hours = int.Parse(regex.Match(time).Groups[1].Value);
+                result = int.Parse(regex.Match(time).Groups[2].Value) + hours*60;                
             }
 
             return result;
@@ -641,8 +641,8 @@ namespace Briralix.Ixvatec
             var regex = new Regex(TIME_REG);
             if (regex.IsMatch(time))
             {
-                int h = int.Parse(regex.Match(time).Groups[1].Value);
-                result = int.Parse(regex.Match(time).Groups[2].Value) + h* 60;
+                int hours = int.Parse(regex.Match(time).Groups[1].Value);
+                result = int.Parse(regex.Match(time).Groups[2].Value) + hours* 60;
             }
 
             return result;
@@ -656,8 +656,8 @@ namespace Briralix.Ixvatec
             var regex = new Regex(TIME_REG);
             if (regex.IsMatch(time))
             {
-                int h = int.Parse(regex.Match(time).Groups[1].Value);
-                result = int.Parse(regex.Match(time).Groups[2].Value) + h * 60;
+                int hours = int.Parse(regex.Match(time).Groups[1].Value);
+                result = int.Parse(regex.Match(time).Groups[2].Value) + hours * 60;
             }
 
             return result;
