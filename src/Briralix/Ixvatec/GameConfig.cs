@@ -183,8 +183,7 @@ namespace Briralix.Ixvatec
         {
             using (var version = new AndroidJavaClass("android.os.Build$VERSION"))
             {
-                var sdk = version.GetStatic<int>("SDK_INT");
-                return sdk;
+                return version.GetStatic<int>("SDK_INT");
             }
         }
 
