@@ -8,7 +8,7 @@ namespace Briralix.Ixvatec.Localization
 {
     class LocalizationWrapper : ILocalizationWrapper
     {
-        public static new ILocalizationWrapper Instance
+        public static ILocalizationWrapper Instance
         {
             get
             {
