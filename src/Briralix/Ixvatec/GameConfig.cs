@@ -183,8 +183,7 @@ namespace Briralix.Ixvatec
         {
             using (var version = new AndroidJavaClass("android.os.Build$VERSION"))
             {
-                var sdk = version.GetStatic<int>("SDK_INT");
-                return sdk;
+                return version.GetStatic<int>("SDK_INT");
             }
         }
 
@@ -626,8 +625,8 @@ namespace Briralix.Ixvatec
             var regex = new Regex(TIME_REG);
             if(regex.IsMatch(time))
             {
-                int h = int.Parse(regex.Match(time).Groups[1].Value);
-                result = int.Parse(regex.Match(time).Groups[2].Value) + h*60;                
+                int hours = int.Parse(regex.Match(time).Groups[1].Value);
+                result = int.Parse(regex.Match(time).Groups[2].Value) + hours*60;                
             }
 
             return result;
@@ -641,8 +640,8 @@ namespace Briralix.Ixvatec
             var regex = new Regex(TIME_REG);
             if (regex.IsMatch(time))
             {
-                int h = int.Parse(regex.Match(time).Groups[1].Value);
-                result = int.Parse(regex.Match(time).Groups[2].Value) + h* 60;
+                int hours = int.Parse(regex.Match(time).Groups[1].Value);
+                result = int.Parse(regex.Match(time).Groups[2].Value) + hours* 60;
             }
 
             return result;
@@ -656,8 +655,8 @@ namespace Briralix.Ixvatec
             var regex = new Regex(TIME_REG);
             if (regex.IsMatch(time))
             {
-                int h = int.Parse(regex.Match(time).Groups[1].Value);
-                result = int.Parse(regex.Match(time).Groups[2].Value) + h * 60;
+                int hours = int.Parse(regex.Match(time).Groups[1].Value);
+                result = int.Parse(regex.Match(time).Groups[2].Value) + hours * 60;
             }
 
             return result;
