@@ -150,13 +150,13 @@ namespace Briralix.Ixvatec
             OpenBanner(_afterGdprBanner, closeCallback, placement);
         }
 
-        protected virtual void OpenBanner(UIPaidBanner obanner, Action<bool> closeCallback, GameEnums.BannerPlacements placement)
+        protected virtual void OpenBanner(UIPaidBanner paidBanner, Action<bool> closeCallback, GameEnums.BannerPlacements placement)
         {
             if (_opened) return;
             _placement = placement;
             foreach (var banner in _banners)
             {
-                if (banner != obanner)
+                if (banner != paidBanner)
                 {
                     banner.DisableWindow();
                 }
@@ -164,14 +164,14 @@ namespace Briralix.Ixvatec
             
             foreach (var banner in _otherBanners)
             {
-                if (banner != obanner)
+                if (banner != paidBanner)
                 {
                     banner.DisableWindow();
                 }
             }
 
-            _lastOpenBanner = obanner;
-            _id = obanner.ActivateBanner(iapManager.NonSubscriptions(), _coroutineManager);
+            _lastOpenBanner = paidBanner;
+            _id = paidBanner.ActivateBanner(iapManager.NonSubscriptions(), _coroutineManager);
             _closeCallback = closeCallback;
 
             base.OpenBanner();
